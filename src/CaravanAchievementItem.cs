@@ -1,9 +1,7 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using FarseerGames.FarseerPhysics;
-using FarseerGames.FarseerPhysics.Math;
 using BRABEDOR.Framework;
-using BRABEDOR.Framework.Animation;
 using BRABEDOR.Screens;
 
 namespace BRABEDOR

@@ -266,7 +266,7 @@ namespace BRABEDOR
         {
             // The grass is drawn darker but keeps the caller's alpha, so it still fades with the
             // rest.
-            Color tColor2 = new Color(100, 100, 100, tColor.A);
+            Color tColor2 = new Color(100, 100, 100, (int)(tColor.A));
 
             // Draw sky
             mScreenManager.SpriteBatch.Draw(mSkyTexture, mSky1 + mSkyDisplacement, tColor);

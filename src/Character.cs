@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
 using FarseerGames.FarseerPhysics.Dynamics;
-using FarseerGames.FarseerPhysics.Factories;
 
 using BRABEDOR.Framework;
 using BRABEDOR.Screens;
@@ -15,17 +14,6 @@ using BRABEDOR.Gameplay;
 
 namespace BRABEDOR
 {
-    /// <summary>
-    /// Selects which of the three pre-built ragdolls is active; each one uses its own XML rig and
-    /// head textures.
-    /// </summary>
-    public enum RagDollType
-    {
-        FRONT,
-        LEFT,
-        RIGHT
-    }
-
     /// <summary>
     /// The player: three ragdolls of which exactly one is live at a time, plus cannon spawning,
     /// abilities, expressions and invincibility flashing.
@@ -459,13 +447,13 @@ namespace BRABEDOR
                     {
                         // Dash needs the stick pushed past 0.5; otherwise B falls back to wall
                         // run. mUsingAbility is set even when neither ability is present.
-                        if ((mAvailableAbilities & (int)AbilityFlags.DASH) != 0 && input.LeftThumbStick.Length() > 0.5f)
+                        if ((mAvailableAbilities & (int)AbilityType.DASH) != 0 && input.LeftThumbStick.Length() > 0.5f)
                         {
                             // This indexes by key, so the DASH flag must always imply a DASH
                             // entry. SetAbility guarantees this.
                             mAbilities[AbilityType.DASH].Activate(input);
                         }
-                        else if ((mAvailableAbilities & (int)AbilityFlags.WALL_RUN) != 0)
+                        else if ((mAvailableAbilities & (int)AbilityType.WALL_RUN) != 0)
                         {
                             mAbilities[AbilityType.WALL_RUN].Activate(input);
                         }
@@ -476,12 +464,12 @@ namespace BRABEDOR
                     {
                         // When B is released, every owned ability is deactivated and the hold
                         // timer is cleared.
-                        if ((mAvailableAbilities & (int)AbilityFlags.DASH) != 0)
+                        if ((mAvailableAbilities & (int)AbilityType.DASH) != 0)
                         {
                             mAbilities[AbilityType.DASH].Deactivate();
                         }
 
-                        if ((mAvailableAbilities & (int)AbilityFlags.WALL_RUN) != 0)
+                        if ((mAvailableAbilities & (int)AbilityType.WALL_RUN) != 0)
                         {
                             mAbilities[AbilityType.WALL_RUN].Deactivate();
                         }
@@ -656,16 +644,16 @@ namespace BRABEDOR
 
             mAbilities = new Dictionary<AbilityType, Ability>();
 
-            if ((flags & (int)AbilityFlags.DASH) != 0)
+            if ((flags & (int)AbilityType.DASH) != 0)
             {
-                mAbilities.Add(AbilityType.DASH, new Dash(this, (flags & (int)AbilityFlags.DASH_FIX) != 0));
+                mAbilities.Add(AbilityType.DASH, new Dash(this, (flags & (int)AbilityType.DASH_UP) != 0));
 
                 if ( ProgressTracker.Instance.Rank == Rank.LEGEND )
                 {
                     ((Dash)mAbilities [ AbilityType.DASH ]).UnlimitedDash = true;
                 }
             }
-            else if ((flags & (int)AbilityFlags.DASH_FIX) != 0)
+            else if ((flags & (int)AbilityType.DASH_UP) != 0)
             {
                 mAbilities.Add(AbilityType.DASH, new Dash(this, true));
 
@@ -675,7 +663,7 @@ namespace BRABEDOR
                 }
             }
             
-            if ((flags & (int)AbilityFlags.WALL_RUN) != 0)
+            if ((flags & (int)AbilityType.WALL_RUN) != 0)
             {
                 mAbilities.Add(AbilityType.WALL_RUN, new WallJump(this));
             }

@@ -1,16 +1,11 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using FarseerGames.FarseerPhysics;
-using FarseerGames.FarseerPhysics.Controllers;
-using FarseerGames.FarseerPhysics.Factories;
 using FarseerGames.FarseerPhysics.Collisions;
 using FarseerGames.FarseerPhysics.Dynamics;
-using FarseerGames.FarseerPhysics.Mathematics;
-using FarseerGames.FarseerPhysics.Collisions.Visitors;
 using FarseerGames.FarseerPhysics.Enums;
 using BRABEDOR.Framework;
 using BRABEDOR.Screens;
-using BRABEDOR.GUI.GameMenu;
 
 namespace BRABEDOR
 {

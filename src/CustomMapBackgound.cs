@@ -52,7 +52,7 @@ namespace BRABEDOR
         /// </summary>
         public void Draw(Color tColor)
         {
-            Color color = new Color(100, 100, 100, tColor.A);
+            Color color = new Color(100, 100, 100, (int)(tColor.A));
             // The two sky copies sit 720 apart and scroll by the same offset, so the second fills
             // the gap the first leaves as it moves up.
             this.mScreenManager.SpriteBatch.Draw(this.mStarMap, this.mStarMapPos1 + this.mStarMapAnimationOffset, null, tColor, 0f, Vector2.Zero, this.mStarMapScaleFactor, SpriteEffects.None, 0f);

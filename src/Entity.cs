@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Graphics;
 
 using FarseerGames.FarseerPhysics.Collisions;
 using FarseerGames.FarseerPhysics.Dynamics;
-using FarseerGames.FarseerPhysics.Dynamics.Joints;
 
 using FarseerGames.FarseerPhysics;
 

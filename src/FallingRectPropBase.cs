@@ -1,6 +1,5 @@
 using System;using FarseerGames.FarseerPhysics.Collisions;
 using Microsoft.Xna.Framework;
-using FarseerGames.FarseerPhysics.Factories;
 using FarseerGames.FarseerPhysics;
 using Microsoft.Xna.Framework.Graphics;
 

@@ -7,7 +7,6 @@ using BRABEDOR.Particles;
 using BRABEDOR.Framework;
 using BRABEDOR.Gameplay;
 using Microsoft.Xna.Framework.Graphics;
-using FarseerGames.FarseerPhysics.Math;
 using BRABEDOR.Screens;
 
 namespace BRABEDOR

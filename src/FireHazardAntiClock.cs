@@ -1,5 +1,4 @@
 using Microsoft.Xna.Framework;
-using FarseerGames.FarseerPhysics.Factories;
 using FarseerGames.FarseerPhysics.Dynamics;
 
 namespace BRABEDOR

@@ -1,5 +1,4 @@
 using Microsoft.Xna.Framework;
-using FarseerGames.FarseerPhysics.Factories;
 using FarseerGames.FarseerPhysics.Dynamics;
 
 namespace BRABEDOR
@@ -10,8 +9,8 @@ namespace BRABEDOR
     /// </summary>
     public class FireHazardClock : FireHazard
     {
-        public FireHazardClock(Vector2 Position, Vector2 ScaleFactor,float Rotation) : base(EntityType.FIREHAZARDCLOCK, Position, ScaleFactor, Rotation) { }
-        public FireHazardClock(HazardData data) : base(EntityType.FIREHAZARDCLOCK, data) { }
+        public FireHazardClock(Vector2 Position, Vector2 ScaleFactor,float Rotation) : base(EntityType.FIREHAZARD, Position, ScaleFactor, Rotation) { }
+        public FireHazardClock(HazardData data) : base(EntityType.FIREHAZARD, data) { }
 
         public override void Update(float elapsedMilliseconds)
         {

@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using FarseerGames.FarseerPhysics;
-using FarseerGames.FarseerPhysics.Factories;
 using FarseerGames.FarseerPhysics.Dynamics;
 using BRABEDOR.Framework;
 

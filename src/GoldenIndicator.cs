@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using BRABEDOR.Framework;
 using BRABEDOR.Screens;
-using FarseerGames.FarseerPhysics.Factories;
 using FarseerGames.FarseerPhysics.Dynamics;
 
 namespace BRABEDOR

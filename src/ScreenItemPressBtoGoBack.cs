@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using BRABEDOR.Controls;
 using BRABEDOR.Framework;
 using BRABEDOR.Screens;
 

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Microsoft.Xna.Framework;
 
-using BRABEDOR.Managers;
 using BRABEDOR.Tricksystem;
 using BRABEDOR.Tricksystem.Tricks;
 

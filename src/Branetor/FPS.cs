@@ -98,7 +98,7 @@ namespace Branetor
 
             // A 1x1 texture that SpriteBatch stretches over m_rectangle to draw a plain filled
             // background.
-            m_backgroundTexture = new Texture2D(m_game.GraphicsDevice, 1, 1, 1, TextureUsage.AutoGenerateMipMap, SurfaceFormat.Color);
+            m_backgroundTexture = new Texture2D(m_game.GraphicsDevice, 1, 1, false, SurfaceFormat.Color);
             
             //White semi-transparent background.
             m_backgroundTexture.SetData<Color>(new Color[]
@@ -206,9 +206,6 @@ namespace Branetor
             m_batch.DrawString(m_font, m_stringLowestFPS + m_lowestFPS.ToString(), m_vectorLowest, m_color);
 
             m_batch.End();
-            // Alpha testing is switched off after the batch ends so later drawing does not keep
-            // the state SpriteBatch left behind.
-            m_batch.GraphicsDevice.RenderState.AlphaTestEnable = false;
 
             base.Draw(gameTime);
         }

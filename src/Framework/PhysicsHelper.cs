@@ -1,14 +1,9 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using FarseerGames.FarseerPhysics;
-using FarseerGames.FarseerPhysics.Controllers;
-using FarseerGames.FarseerPhysics.Factories;
 using FarseerGames.FarseerPhysics.Collisions;
 using FarseerGames.FarseerPhysics.Dynamics;
-using FarseerGames.FarseerPhysics.Joints;
-using FarseerGames.FarseerPhysics.Mathematics;
 using BRABEDOR.Framework;
-using BRABEDOR.GUI.GameMenu;
 
 namespace BRABEDOR.Framework
 {

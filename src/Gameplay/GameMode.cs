@@ -2,9 +2,7 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using BRABEDOR.Framework;
-using BRABEDOR.Visuals;
 using BRABEDOR.Tricksystem;
-using BRABEDOR.Boxes;
 
 namespace BRABEDOR.Gameplay
 {
@@ -26,7 +24,7 @@ namespace BRABEDOR.Gameplay
         }
 
         #region Reponse/Action method
-        public virtual void EntityHit(EntityType propType, Character.Character character, uint score, Vector2 position, float speed)
+        public virtual void EntityHit(EntityType propType, Character character, uint score, Vector2 position, float speed)
         {
         }
 

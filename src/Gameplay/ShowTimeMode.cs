@@ -8,8 +8,6 @@ namespace BRABEDOR.Gameplay
 	using FarseerGames.FarseerPhysics;
 	using FarseerGames.FarseerPhysics.Collisions;
 	using FarseerGames.FarseerPhysics.Dynamics;
-	using FarseerGames.FarseerPhysics.Factories;
-	using FarseerGames.FarseerPhysics.Mathematics;
 	
 	using BRABEDOR.Tricksystem;
 	using BRABEDOR.Tricksystem.Tricks;
@@ -847,7 +845,7 @@ namespace BRABEDOR.Gameplay
 			{
 				for (int x = (int) SpatialGrid.Instance.DrawnLowerTile.Y; x <= (int) SpatialGrid.Instance.DrawnUpperTile.Y; x++)
 				{
-					foreach (Entity propData in SpatialGrid.Instance.GetSpatialGrid[y, x, (int) Layers.MAIN])
+					foreach (Entity propData in SpatialGrid.Instance.GetSpatialGrid[y, x, (int) DrawType.HAZARD])
 					{
 						if (propData.IsDrawn == true)
 						{
@@ -941,7 +939,7 @@ namespace BRABEDOR.Gameplay
 			{
 				if (this.mLevel == 6)
 				{
-					gainedAbilities |= Abilities.TRICKS;
+					gainedAbilities |= (int)Abilities.AbilityType.DASH;
 					EntitiesManager.CharacterList[0].SetAbility(gainedAbilities);
 					
 					if (this.mLevelCompleted == true)
@@ -951,7 +949,7 @@ namespace BRABEDOR.Gameplay
 				}
 				else if (this.mLevel == 15)
 				{
-					gainedAbilities |= Abilities.BOOST;
+					gainedAbilities |= (int)Abilities.AbilityType.DASH_UP;
 					EntitiesManager.CharacterList[0].SetAbility(gainedAbilities);
 					
 					if (this.mLevelCompleted == true)
@@ -961,7 +959,7 @@ namespace BRABEDOR.Gameplay
 				}
 				else if (this.mLevel == 18 || this.mLevel == 19)
 				{
-					gainedAbilities |= Abilities.CRUNCH;
+					gainedAbilities |= (int)Abilities.AbilityType.WALL_RUN;
 					EntitiesManager.CharacterList[0].SetAbility(gainedAbilities);
 					
 					if (this.mLevelCompleted == true)

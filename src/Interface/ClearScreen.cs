@@ -918,14 +918,14 @@ namespace BRABEDOR.Interface
                 spriteBatch.Draw(mStar, mStarPosition - starpadjustment + Vector2.UnitX * mStar.Width * i, null, Utility.WhiteAlpha(Convert.ToByte(mStarAlpha[i])), 0, mStarOrigin, mStarScale[i], SpriteEffects.None, 0);
             }
 
-            spriteBatch.DrawString(mFontComment, mCommentLine1, mCommentPosition, new Color(0, 0, 0, Convert.ToByte(mCommentAlpha)), 0, Vector2.Zero, mCommentScale, SpriteEffects.None, 0);
-            spriteBatch.DrawString(mFontComment, mCommentLine2, mCommentPosition + Vector2.UnitY * 30.0f, new Color(0, 0, 0, Convert.ToByte(mCommentAlpha)), 0, Vector2.Zero, mCommentScale, SpriteEffects.None, 0);
-            spriteBatch.DrawString(mFontAuthor, mAuthor, mAuthorPosition - Vector2.UnitX * mFontAuthor.MeasureString(mAuthor).X * mAuthorScale.X, new Color(0, 0, 0, Convert.ToByte(mCommentAlpha)), 0, Vector2.Zero, mAuthorScale, SpriteEffects.None, 0);
+            spriteBatch.DrawString(mFontComment, mCommentLine1, mCommentPosition, new Color(0, 0, 0, (int)(Convert.ToByte(mCommentAlpha))), 0, Vector2.Zero, mCommentScale, SpriteEffects.None, 0);
+            spriteBatch.DrawString(mFontComment, mCommentLine2, mCommentPosition + Vector2.UnitY * 30.0f, new Color(0, 0, 0, (int)(Convert.ToByte(mCommentAlpha))), 0, Vector2.Zero, mCommentScale, SpriteEffects.None, 0);
+            spriteBatch.DrawString(mFontAuthor, mAuthor, mAuthorPosition - Vector2.UnitX * mFontAuthor.MeasureString(mAuthor).X * mAuthorScale.X, new Color(0, 0, 0, (int)(Convert.ToByte(mCommentAlpha))), 0, Vector2.Zero, mAuthorScale, SpriteEffects.None, 0);
 
             // These two draws go through ScreenManager's SpriteBatch rather than the one passed
             // in. They only appear within the Begin/End in Render if that is the same batch.
             ScreenManager.Instance.SpriteBatch.Draw(mAButton, mAButtonPosition, null, Utility.WhiteAlpha(Convert.ToByte(Math.Min(mAButtonFade, mContinueMsgAlpha))), 0, mAButtonOrigin, mAButtonScale, SpriteEffects.None, 0);
-            ScreenManager.Instance.SpriteBatch.DrawString(mSpriteFont, mContinueMsg, mContinueMsgPosition, new Color(0, 0, 0, Convert.ToByte(mContinueMsgAlpha)), 0, Vector2.Zero, 0.9f, SpriteEffects.None, 0);
+            ScreenManager.Instance.SpriteBatch.DrawString(mSpriteFont, mContinueMsg, mContinueMsgPosition, new Color(0, 0, 0, (int)(Convert.ToByte(mContinueMsgAlpha))), 0, Vector2.Zero, 0.9f, SpriteEffects.None, 0);
         }
         #endregion
 

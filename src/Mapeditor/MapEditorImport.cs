@@ -5,7 +5,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Storage;
 using BRABEDOR.Gameplay;
 using BRABEDOR.Framework;
-using BRABEDOR.Framework.PhysicsHelper;
+using static BRABEDOR.Framework.PhysicsHelper;
 using BRABEDOR.Screens;
 
 namespace BRABEDOR.Mapeditor
@@ -16,7 +16,7 @@ namespace BRABEDOR.Mapeditor
 	/// </summary>
 	public static class MapEditorImport
 	{
-        private const string mBlankMap = @".\Content\xml\map\blankMap.xml";
+        private const string mBlankMap = @"./Content/xml/map/blankMap.xml";
 
 		private static GameScreen        mGameScreen;
 		private static string            mFilename;

@@ -86,7 +86,7 @@ namespace BRABEDOR.Particles {
                             ps = new ParticleSystem_FireRingFront();
                             ParticleSystemAdditiveList.Add(ps);
                             break;
-                        case ParticleType.ROCKET:
+                        case ParticleType.ROCKETS:
                             ps = new ParticleSystem_Rocket();
                             ParticleSystemList.Add(ps);
                             break;
@@ -94,7 +94,7 @@ namespace BRABEDOR.Particles {
                             ps = new ParticleSystem_Spark();
                             ParticleSystemAdditiveList.Add(ps);
                             break;
-                        case ParticleType.SPARK_BURST:
+                        case ParticleType.SPARKBURST:
                             ps = new ParticleSystem_SparkBurst();
                             ParticleSystemList.Add(ps);
                             break;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using BRABEDOR.Particles;
 using BRABEDOR.Framework;
-using FarseerGames.FarseerPhysics.Mathematics;
 
 namespace BRABEDOR.Particles
 {

@@ -8,8 +8,6 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using BRABEDOR.Screens;
 using BRABEDOR.Framework;
-using BRABEDOR.Caravan;
-using BRABEDOR.GUI;
 
 
 namespace BRABEDOR.Screens

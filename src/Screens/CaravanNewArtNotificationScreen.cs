@@ -220,7 +220,7 @@ namespace BRABEDOR.Screens
 
         public override void Draw(GameTime gameTime)
         {
-            Color color = new Color(0, 0, 0, TransitionAlpha);
+            Color color = new Color(0, 0, 0, (int)(TransitionAlpha));
 
             ScreenManager.SpriteBatch.Begin();
             ScreenManager.SpriteBatch.Draw(mBuyScreen, Vector2.Zero, Utility.WhiteAlpha(TransitionAlpha));

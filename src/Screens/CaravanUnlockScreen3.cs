@@ -161,8 +161,8 @@ namespace BRABEDOR.Screens
         public override void Draw(GameTime gameTime)
         {
             Color color = Utility.WhiteAlpha(TransitionAlpha);
-            Color colorMain = new Color(200, 200, 200, TransitionAlpha);
-            Color colorSub = new Color(128, 128, 128, TransitionAlpha);
+            Color colorMain = new Color(200, 200, 200, (int)(TransitionAlpha));
+            Color colorSub = new Color(128, 128, 128, (int)(TransitionAlpha));
 
             ScreenManager.FadeBackBufferToBlack(TransitionAlpha * 2 / 3);
 

@@ -3,9 +3,7 @@ using System.IO;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input.Touch;
-using BRABEDOR.Boxes;
 using BRABEDOR.Framework;
-using BRABEDOR.Achievements;
 using BRABEDOR.Tricksystem;
 
 namespace BRABEDOR.Screens

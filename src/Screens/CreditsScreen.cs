@@ -251,8 +251,8 @@ namespace BRABEDOR.Screens
         public override void Draw(GameTime gameTime)
         {
             Color tColor = Utility.WhiteAlpha(TransitionAlpha);
-            Color tArrowColor = new Color(200, 200, 200, TransitionAlpha);
-            Color tHalfColor = new Color(128, 128, 128, TransitionAlpha);
+            Color tArrowColor = new Color(200, 200, 200, (int)(TransitionAlpha));
+            Color tHalfColor = new Color(128, 128, 128, (int)(TransitionAlpha));
 
             // Dims the screen behind to two thirds of the transition alpha, making this a popup
             // over the previous screen.

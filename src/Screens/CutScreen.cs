@@ -59,7 +59,7 @@ namespace BRABEDOR.Screens
             this.IsPopup = false;
             // Parsing happens at construction, before LoadGraphicsContent; Update and Draw index
             // these lists, so the file must hold at least one line.
-            XMLopen(".\\Content\\xml\\cutSceenNarration.xml");
+            XMLopen("./Content/xml/cutSceenNarration.xml");
             mSpeachID = 0;
         }
 
@@ -217,7 +217,7 @@ namespace BRABEDOR.Screens
             // (1280 - 400) / 2 = 440.
             ScreenManager.SpriteBatch.DrawString(t_spriteFont, mNarrationList[mNarrationCounter],
                 new Vector2((1280.0f - t_spriteFont.MeasureString(mNarrationList[mNarrationCounter]).X * 0.8f) / 2 , 655), 
-                new Color(255, 255, 255, (byte)mFadeAlpha), 0.0f, Vector2.Zero, 0.8f, SpriteEffects.None, 0.0f); 
+                new Color(255, 255, 255, (int)((byte)mFadeAlpha)), 0.0f, Vector2.Zero, 0.8f, SpriteEffects.None, 0.0f); 
             
             ScreenManager.SpriteBatch.End();
             base.Draw(gameTime);

@@ -721,7 +721,7 @@ namespace BRABEDOR.Screens
                             }
                             else if (tSelect == 6)
                             {
-                                if ((int)ProgressTracker.Instance.Rank <= (int)PLAYER_RANK.CARNIVAL_KING)
+                                if ((int)ProgressTracker.Instance.Rank <= (int)Rank.UNKNOWN)
                                 {
                                     ScreenManager.Instance.AddScreen(new CaravanUnlockScreen1());
                                     Sound.Instance.PlayCue("menu", "MenuSelect");
@@ -729,7 +729,7 @@ namespace BRABEDOR.Screens
                             }
                             else if (tSelect == 5)
                             {
-                                if ((int)ProgressTracker.Instance.Rank <= (int)PLAYER_RANK.CARNIVAL_QUEEN)
+                                if ((int)ProgressTracker.Instance.Rank <= (int)Rank.NEWBIE)
                                 {
                                     ScreenManager.Instance.AddScreen(new CaravanUnlockScreen2());
                                     Sound.Instance.PlayCue("menu", "MenuSelect");
@@ -737,7 +737,7 @@ namespace BRABEDOR.Screens
                             }
                             else if (tSelect == 4)
                             {
-                                if ((int)ProgressTracker.Instance.Rank <= (int)PLAYER_RANK.CHIEF_EXOTICA)
+                                if ((int)ProgressTracker.Instance.Rank <= (int)Rank.GREAT)
                                 {
                                     ScreenManager.Instance.AddScreen(new CaravanUnlockScreen3());
                                     Sound.Instance.PlayCue("menu", "MenuSelect");
@@ -1932,9 +1932,9 @@ namespace BRABEDOR.Screens
                 Color abc = Utility.WhiteAlpha(alpha);
 
                 // The cursor light is drawn at half the view's alpha.
-                Color abc2 = new Color(255, 255, 255, (byte)(abc.A >> 1));
-                Color customsize = new Color(255, 0, 0, abc.A);
-                Color redcolor = new Color(255, 180, 0, abc.A);
+                Color abc2 = new Color(255, 255, 255, (int)((byte)(abc.A >> 1)));
+                Color customsize = new Color(255, 0, 0, (int)(abc.A));
+                Color redcolor = new Color(255, 180, 0, (int)(abc.A));
 
                 CustomMapBackgound.Instance.Draw(abc);
 
@@ -1997,8 +1997,8 @@ namespace BRABEDOR.Screens
             if (mCurrState == MainMenuState.STORY_SELECT_STATE || mPrevState == MainMenuState.STORY_SELECT_STATE)
             {
                 Color abc = Utility.WhiteAlpha((byte)a_mBgStoryAlpha);
-                Color redcolor = new Color(255, 180, 0, abc.A);
-                Color customsize = new Color(255, 0, 0, abc.A);
+                Color redcolor = new Color(255, 180, 0, (int)(abc.A));
+                Color customsize = new Color(255, 0, 0, (int)(abc.A));
                 Color abc2 = Utility.WhiteAlpha((byte)(a_mBgStoryAlpha < b_buildingglow ? a_mBgStoryAlpha : b_buildingglow));
 
                 this.ScreenManager.SpriteBatch.Draw(t_storyWorldMap, p_storyWorldMap, abc);
@@ -2184,7 +2184,7 @@ namespace BRABEDOR.Screens
 
             if (mCurrState != MainMenuState.SHOWTIME_LOGO_STATE)
             {
-                Color gray = new Color(200, 200, 200, backgroundColor.A);
+                Color gray = new Color(200, 200, 200, (int)(backgroundColor.A));
 
                 // The editor view uses the long control bar with the extra delete button. All
                 // other menu states use the short bar with select and back only.

@@ -383,9 +383,9 @@ namespace BRABEDOR.Screens
                 ScreenManager.SpriteBatch.Draw(mSelector, mSelectorPosition[(int)mSelectedOption], null, cFadeWhite, 0f, mSelectorOrigin, mSelectorScale[(int)mSelectedOption], SpriteEffects.None, 0f);
 
             if (mSelectedOption == Options.HEIGHT)
-                ScreenManager.SpriteBatch.Draw(mSlider, mSliderPosition1 + Vector2.UnitX * mSlider1Value * mSliderLength, null, new Color(200,200,200, TransitionAlpha), 0f, mSliderOrigin, Vector2.One, SpriteEffects.None, 0f);
+                ScreenManager.SpriteBatch.Draw(mSlider, mSliderPosition1 + Vector2.UnitX * mSlider1Value * mSliderLength, null, new Color(200,200,200, (int)(TransitionAlpha)), 0f, mSliderOrigin, Vector2.One, SpriteEffects.None, 0f);
             else
-                ScreenManager.SpriteBatch.Draw(mSlider, mSliderPosition1 + Vector2.UnitX * mSlider1Value * mSliderLength, null, new Color(128, 128, 128, TransitionAlpha), 0f, mSliderOrigin, Vector2.One, SpriteEffects.None, 0f);
+                ScreenManager.SpriteBatch.Draw(mSlider, mSliderPosition1 + Vector2.UnitX * mSlider1Value * mSliderLength, null, new Color(128, 128, 128, (int)(TransitionAlpha)), 0f, mSliderOrigin, Vector2.One, SpriteEffects.None, 0f);
 
             // The label shows the slider as 1..100: 0 gives 1, 0.5 gives 50, 1 gives 100.
             int number = (int)(mSlider1Value * 99f + 1f);
@@ -394,15 +394,15 @@ namespace BRABEDOR.Screens
             ScreenManager.SpriteBatch.DrawString(mFont, number.ToString(), mSliderPosition1 + Vector2.UnitX * mSlider1Value * mSliderLength, cFadeWhite, 0f, new Vector2(mFont.MeasureString(Convert.ToString(number)).X * 0.5f, mFont.MeasureString(Convert.ToString("0.00")).Y * 2f), Vector2.One * 0.7f, SpriteEffects.None, 0f);
 
             if (mSelectedOption == Options.WIDTH)
-                ScreenManager.SpriteBatch.Draw(mSlider, mSliderPosition2 + Vector2.UnitX * mSlider2Value * mSliderLength, null, new Color(200, 200, 200, TransitionAlpha), 0f, mSliderOrigin, Vector2.One, SpriteEffects.None, 0f);
+                ScreenManager.SpriteBatch.Draw(mSlider, mSliderPosition2 + Vector2.UnitX * mSlider2Value * mSliderLength, null, new Color(200, 200, 200, (int)(TransitionAlpha)), 0f, mSliderOrigin, Vector2.One, SpriteEffects.None, 0f);
             else
-                ScreenManager.SpriteBatch.Draw(mSlider, mSliderPosition2 + Vector2.UnitX * mSlider2Value * mSliderLength, null, new Color(128, 128, 128, TransitionAlpha), 0f, mSliderOrigin, Vector2.One, SpriteEffects.None, 0f);
+                ScreenManager.SpriteBatch.Draw(mSlider, mSliderPosition2 + Vector2.UnitX * mSlider2Value * mSliderLength, null, new Color(128, 128, 128, (int)(TransitionAlpha)), 0f, mSliderOrigin, Vector2.One, SpriteEffects.None, 0f);
 
             number = (int)(mSlider2Value * 99f + 1f);
             ScreenManager.SpriteBatch.DrawString(mFont, number.ToString(), mSliderPosition2 + Vector2.UnitX * mSlider2Value * mSliderLength, cFadeWhite, 0f, new Vector2(mFont.MeasureString(Convert.ToString(number)).X * 0.5f, mFont.MeasureString(Convert.ToString("0.00")).Y * 2f), Vector2.One * 0.7f, SpriteEffects.None, 0f);
                       
 
-            ScreenManager.SpriteBatch.DrawString(mFont, mMapName, mMapNamePosition, new Color(0, 0, 0, TransitionAlpha));
+            ScreenManager.SpriteBatch.DrawString(mFont, mMapName, mMapNamePosition, new Color(0, 0, 0, (int)(TransitionAlpha)));
 
             // The theme highlight moves 29 pixels per theme index down the list.
             ScreenManager.SpriteBatch.Draw(mSelector, mThemeSelectorPosition + (float)(mSelectedTheme * 29) * Vector2.UnitY, null, cFadeWhite, 0f, mSelectorOrigin, mThemeSelectorScale, SpriteEffects.None, 0f);
@@ -411,13 +411,13 @@ namespace BRABEDOR.Screens
             for(int i = 0; i <= (int)Theme.RESTAURANT; i++)
             {
                 string text = Convert.ToString((Theme)i);
-                ScreenManager.SpriteBatch.DrawString(mFont, text, mThemeNamePosition + mFont.MeasureString(text).Y * i * Vector2.UnitY * 1.2f, new Color(0, 0, 0, TransitionAlpha));
+                ScreenManager.SpriteBatch.DrawString(mFont, text, mThemeNamePosition + mFont.MeasureString(text).Y * i * Vector2.UnitY * 1.2f, new Color(0, 0, 0, (int)(TransitionAlpha)));
             }
 
             if(mSelected && mSelectedOption == Options.THEME)
-                ScreenManager.SpriteBatch.Draw(mPreview[mSelectedTheme], mPreviewPosition, null, new Color(200,200,200, TransitionAlpha), 0f,mSliderOrigin, Vector2.One, SpriteEffects.None, 0f);
+                ScreenManager.SpriteBatch.Draw(mPreview[mSelectedTheme], mPreviewPosition, null, new Color(200,200,200, (int)(TransitionAlpha)), 0f,mSliderOrigin, Vector2.One, SpriteEffects.None, 0f);
             else
-                ScreenManager.SpriteBatch.Draw(mPreview[mSelectedTheme], mPreviewPosition, null, new Color(128,128,128, TransitionAlpha), 0f,mSliderOrigin, Vector2.One, SpriteEffects.None, 0f);
+                ScreenManager.SpriteBatch.Draw(mPreview[mSelectedTheme], mPreviewPosition, null, new Color(128,128,128, (int)(TransitionAlpha)), 0f,mSliderOrigin, Vector2.One, SpriteEffects.None, 0f);
         
             ScreenManager.SpriteBatch.End();
         }

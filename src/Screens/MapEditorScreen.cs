@@ -17,8 +17,6 @@ using Microsoft.Xna.Framework.Input;
 using FarseerGames.FarseerPhysics;
 using FarseerGames.FarseerPhysics.Dynamics;
 using FarseerGames.FarseerPhysics.Collisions;
-using FarseerGames.FarseerPhysics.Mathematics;
-using FarseerGames.FarseerPhysics.Factories;
 
 using BRABEDOR.Mapeditor;
 using BRABEDOR.Framework;
@@ -709,7 +707,7 @@ namespace BRABEDOR.Screens
                     //Update tricks
                     TrickSystem.Instance.Update(gameTime.ElapsedGameTime.Milliseconds);
 
-                    if (GamePlayManager.Instance.GameCondition != GameCondition.INPROGRESS)
+                    if (GamePlayManager.Instance.GameCondition != GameCondition.PLAYING)
                     {
                         mCurrState = GameStates.GAME_OVER;
                     }

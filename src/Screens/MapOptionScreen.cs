@@ -285,13 +285,13 @@ namespace BRABEDOR.Screens
 
             ScreenManager.SpriteBatch.DrawString(mSpriteFont2, mMapName,
                 mMapNamePosition,
-                new Color(0, 0, 0, TransitionAlpha), 0.0f, Vector2.Zero,
+                new Color(0, 0, 0, (int)(TransitionAlpha)), 0.0f, Vector2.Zero,
                 Vector2.One, SpriteEffects.None, 0.0f);
             // Same seconds conversion as the keyboard prompt, so the displayed time and the
             // prefilled text agree.
             ScreenManager.SpriteBatch.DrawString(mSpriteFont2, HUD.Instance.NiceTimer((int)(mTargetTime * 0.001f)),
                 mTargetTimePosition,
-                new Color(0, 0, 0, TransitionAlpha), 0.0f, Vector2.Zero,
+                new Color(0, 0, 0, (int)(TransitionAlpha)), 0.0f, Vector2.Zero,
                 Vector2.One, SpriteEffects.None, 0.0f);
 
             ScreenManager.SpriteBatch.End();

@@ -201,7 +201,7 @@ namespace BRABEDOR.Screens
 
             mSpriteBatch.Begin();
             // Alpha is cast to byte, so it must be between 0 and 255.
-            mSpriteBatch.Draw(mBlankTexture, new Rectangle(0, 0, viewport.Width, viewport.Height), new Color(0, 0, 0, (byte)alpha));
+            mSpriteBatch.Draw(mBlankTexture, new Rectangle(0, 0, viewport.Width, viewport.Height), new Color(0, 0, 0, (int)((byte)alpha)));
             mSpriteBatch.End();
 
         }
@@ -217,7 +217,7 @@ namespace BRABEDOR.Screens
 
 
             // Must be called between a Begin and End that the caller owns.
-            mSpriteBatch.Draw(mBlankTexture, new Rectangle(0, 0, viewport.Width, viewport.Height), new Color(0, 0, 0, (byte)alpha));
+            mSpriteBatch.Draw(mBlankTexture, new Rectangle(0, 0, viewport.Width, viewport.Height), new Color(0, 0, 0, (int)((byte)alpha)));
         }
         /// <summary>
         /// Outlines an specified area. Designed for debug use only and not release

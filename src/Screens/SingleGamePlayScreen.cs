@@ -8,8 +8,7 @@ using BRABEDOR.Particles;
 using BRABEDOR.Tricksystem;
 using BRABEDOR.Interface;
 using BRABEDOR.Gameplay;
-using BRABEDOR.Framework.PhysicsHelper;
-using BRABEDOR.Actors;
+using static BRABEDOR.Framework.PhysicsHelper;
 using BRABEDOR.Mapeditor;
 
 namespace BRABEDOR.Screens

@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
-using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Storage;
 
 namespace BRABEDOR.Screens
@@ -285,10 +284,10 @@ namespace BRABEDOR.Screens
         public override void Draw(GameTime gameTime)
         {
             //Draw
-            Color white = new Color(255, 255, 255, TransitionAlpha);
+            Color white = new Color(255, 255, 255, (int)(TransitionAlpha));
             //a little bit darker for the letters
-            Color letterColor = new Color(200, 200, 200, TransitionAlpha);
-            Color normal = new Color(128, 128, 128, TransitionAlpha);
+            Color letterColor = new Color(200, 200, 200, (int)(TransitionAlpha));
+            Color normal = new Color(128, 128, 128, (int)(TransitionAlpha));
 
             // Darkens the screen underneath by up to two thirds of the current transition alpha.
             ScreenManager.FadeBackBufferToBlack(TransitionAlpha * 2 / 3);

@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Net;
 using BRABEDOR.Framework;
 using BRABEDOR;
 
@@ -176,7 +175,7 @@ namespace BRABEDOR.Screens
         public override void Draw(GameTime gameTime)
         {
             // The label is black with the transition alpha, so it fades together with the image.
-            Color color = new Color(0, 0, 0, TransitionAlpha);
+            Color color = new Color(0, 0, 0, (int)(TransitionAlpha));
             ScreenManager.SpriteBatch.Begin();
             ScreenManager.SpriteBatch.Draw(mWarningImage, Vector2.Zero, Utility.WhiteAlpha(TransitionAlpha));
             // The button is drawn at 0.4 scale, with the label 50 pixels to its right.

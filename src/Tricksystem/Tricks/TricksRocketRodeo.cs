@@ -1,5 +1,4 @@
 using BRABEDOR.Screens;
-using BRABEDOR.GameLogic;
 
 namespace BRABEDOR.Tricksystem.Tricks
 {

@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using BRABEDOR.Screens;
-using BRABEDOR.GameLogic;
 
 namespace BRABEDOR.Tricksystem.Tricks
 {

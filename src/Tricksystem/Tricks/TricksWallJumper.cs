@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using BRABEDOR.Framework;
-using BRABEDOR.Framework.Character;
 using BRABEDOR.Screens;
 
 namespace BRABEDOR.Tricksystem.Tricks
