@@ -149,6 +149,7 @@ namespace BRABEDOR
         bool mHandClosed;
 
         bool mAlive;
+        public bool IsAlive { get { return mAlive; } }
         float mLifeCounter;
         float mSmokeCounter;
 

@@ -170,7 +170,7 @@ namespace BRABEDOR.Framework
         {
             // Uses the snapshot pose, so the ghost stays where the body was and does not follow
             // it.
-            Color color = Utility.WhiteAlpha(mGhostAlpha);
+            Color color = Utility.WhiteAlpha((byte)MathHelper.Clamp(mGhostAlpha, 0f, 255f));
 
             for (int i = 0; i < mBodyParts.Count; i++)
             {
