@@ -194,7 +194,7 @@ namespace Branetor
             // m_frames still drives highest and lowest.
             m_rateFrames = (int)(1 / gameTime.ElapsedGameTime.TotalMilliseconds * 1000);
 
-            m_batch.Begin();
+            m_batch.Begin(SpriteBlendMode.AlphaBlend);
 
             // Render the background rectangle
             m_batch.Draw(m_backgroundTexture, m_rectangle, Color.White); 

@@ -871,7 +871,7 @@ namespace BRABEDOR.Interface
             if (!mShowClearScreen)
                 return;
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
             RenderBasic(spriteBatch);
             spriteBatch.End();
         }

@@ -218,7 +218,7 @@ namespace BRABEDOR.Interface
                 return;
 
             // Render owns Begin and End; RenderBasic expects a batch that is already begun.
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
 
             RenderBasic(spriteBatch);
 

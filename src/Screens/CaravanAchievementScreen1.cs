@@ -126,7 +126,7 @@ namespace BRABEDOR.Screens
         {
             ScreenManager.FadeBackBufferToBlack(TransitionAlpha * 2 / 3);
 
-            ScreenManager.SpriteBatch.Begin();
+            ScreenManager.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend);
 
 
             #region Bad Code

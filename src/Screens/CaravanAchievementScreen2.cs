@@ -99,7 +99,7 @@ namespace BRABEDOR.Screens
             //Darkens the background screen when this screen is open:
             ScreenManager.FadeBackBufferToBlack((TransitionAlpha * 2) / 3);
 
-            ScreenManager.SpriteBatch.Begin();
+            ScreenManager.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend);
 
             // The selected item is always drawn last so it sits on top of the others. The argument
             // is true when the achievement is still locked.

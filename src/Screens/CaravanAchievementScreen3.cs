@@ -104,7 +104,7 @@ namespace BRABEDOR.Screens
             // transition.
             ScreenManager.FadeBackBufferToBlack(TransitionAlpha * 2 / 3);
 
-            ScreenManager.SpriteBatch.Begin();
+            ScreenManager.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend);
 
             if (selectedEntry == 0)
             {

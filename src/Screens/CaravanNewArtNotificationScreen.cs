@@ -222,7 +222,7 @@ namespace BRABEDOR.Screens
         {
             Color color = new Color(0, 0, 0, (int)(TransitionAlpha));
 
-            ScreenManager.SpriteBatch.Begin();
+            ScreenManager.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend);
             ScreenManager.SpriteBatch.Draw(mBuyScreen, Vector2.Zero, Utility.WhiteAlpha(TransitionAlpha));
             ScreenManager.SpriteBatch.Draw(mAButton, mAButtonPos, null, Utility.WhiteAlpha(TransitionAlpha), 0f, Vector2.Zero, 0.4f, SpriteEffects.None, 0);
             ScreenManager.SpriteBatch.DrawString(mSpriteFont, mBuyString, mBuyStrPosition, color);

@@ -168,7 +168,7 @@ namespace BRABEDOR.Screens
             // Alpha 255 * 2 / 3 gives about 170 when the transition is finished, which darkens the
             // screens behind this pop-up.
             ScreenManager.FadeBackBufferToBlack(TransitionAlpha * 2 / 3);
-            ScreenManager.SpriteBatch.Begin();
+            ScreenManager.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend);
             ScreenManager.SpriteBatch.Draw(mBoard, mBoardPos - mBoardMidPos, mColor);
             
             // Counts only stars already tallied, so the bars fill in step with the countdown in

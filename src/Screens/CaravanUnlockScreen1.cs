@@ -146,7 +146,7 @@ namespace BRABEDOR.Screens
             Color notImportantColorAlpha = new Color((byte)128, (byte)128, (byte)128, (byte)TransitionAlpha);
             this.ScreenManager.FadeBackBufferToBlack( TransitionAlpha * 2 / 3);
 
-            this.ScreenManager.SpriteBatch.Begin();
+            this.ScreenManager.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend);
 
             this.ScreenManager.SpriteBatch.Draw(mActiveUnlock1, mUnlockPos1 + mUnlockAnimation, notImportantColorAlpha);
             this.ScreenManager.SpriteBatch.Draw(mActiveUnlock2, mUnlockPos2 + mUnlockAnimation, notImportantColorAlpha);

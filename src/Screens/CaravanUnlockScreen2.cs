@@ -207,7 +207,7 @@ namespace BRABEDOR.Screens
             // Darkens the screen behind the gallery to 2/3 of the transition alpha.
             ScreenManager.FadeBackBufferToBlack(TransitionAlpha * 2 / 3);
 
-            ScreenManager.SpriteBatch.Begin();
+            ScreenManager.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend);
             //Draw unlock
             
             ScreenManager.SpriteBatch.Draw(mActiveUnlock1, mUnlockPos1 + mUnlockAnimation, cFadeDarkGray);

@@ -166,7 +166,7 @@ namespace BRABEDOR.Screens
 
             ScreenManager.FadeBackBufferToBlack(TransitionAlpha * 2 / 3);
 
-            ScreenManager.SpriteBatch.Begin();
+            ScreenManager.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend);
 
             ScreenManager.SpriteBatch.Draw(mActiveUnlock1, mUnlockPos1 + mUnlockAnimation, colorSub);
             ScreenManager.SpriteBatch.Draw(mActiveUnlock2, mUnlockPos2 + mUnlockAnimation, colorSub);

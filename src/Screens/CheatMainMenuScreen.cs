@@ -133,7 +133,7 @@ namespace BRABEDOR.Screens
         {
             ScreenManager.FadeBackBufferToBlack(TransitionAlpha * 2 / 3);
 
-            ScreenManager.SpriteBatch.Begin();
+            ScreenManager.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend);
 
             ScreenManager.SpriteBatch.DrawString(mFontType, "->", mFirstTextPos - new Vector2(25, 0), Color.White);
             ScreenManager.SpriteBatch.DrawString(mFontType, mCheatText[mSelectedEntry], mFirstTextPos, Color.White);

@@ -95,7 +95,7 @@ namespace BRABEDOR.Screens
         public override void Draw(GameTime gameTime)
         {
             ScreenManager.FadeBackBufferToBlack(TransitionAlpha * 2 / 3);
-            ScreenManager.SpriteBatch.Begin();
+            ScreenManager.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend);
 
             ScreenManager.SpriteBatch.DrawString(mFontType, "->", mFirstTextPos - new Vector2(25.0f, 0.0f), Color.White);
             // Only the selected entry is drawn, so the list is browsed one line at a time.

@@ -202,7 +202,7 @@ namespace BRABEDOR.Screens
 
         public override void Draw(GameTime gameTime)
         {
-            ScreenManager.SpriteBatch.Begin();
+            ScreenManager.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend);
 
             ScreenManager.SpriteBatch.Draw(background1, backgroundPos, Color.White);
             ScreenManager.SpriteBatch.Draw(background2, backgroundPos + new Vector2(1024.0f, 0.0f), Color.White);

@@ -439,7 +439,7 @@ namespace BRABEDOR.Screens
             {
                 // A fast load draws nothing, so only slow loads show the background, prompt and
                 // hints.
-                ScreenManager.Instance.SpriteBatch.Begin();
+                ScreenManager.Instance.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend);
 
                 ScreenManager.Instance.SpriteBatch.Draw(mLoadingBackground, Vector2.Zero, Color.White);
 

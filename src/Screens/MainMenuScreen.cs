@@ -1856,7 +1856,7 @@ namespace BRABEDOR.Screens
             // Draw order decides layering. The background comes first, then each state's view,
             // then the control bar and the darkening overlay last.
             Color backgroundColor = Utility.WhiteAlpha(a_mBgAlpha);
-            this.ScreenManager.SpriteBatch.Begin();
+            this.ScreenManager.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend);
 
             // Draw Background
             this.ScreenManager.SpriteBatch.Draw(t_backgroundStars, p_backgroundStars1, backgroundColor);

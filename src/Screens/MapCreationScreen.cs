@@ -376,7 +376,7 @@ namespace BRABEDOR.Screens
 
             Color cFadeWhite = Utility.WhiteAlpha(TransitionAlpha);
 
-            ScreenManager.SpriteBatch.Begin();
+            ScreenManager.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend);
 
             ScreenManager.SpriteBatch.Draw(mBase, mBasePosition, null, cFadeWhite, 0f, mBaseOrigin, Vector2.One, SpriteEffects.None, 0f);
             if(!mSelected)

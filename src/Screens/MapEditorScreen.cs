@@ -797,7 +797,7 @@ namespace BRABEDOR.Screens
 
             // The HUD batch uses no camera matrix, so the HUD, back button and prompt are drawn in
             // screen space.
-            ScreenManager.SpriteBatch.Begin();
+            ScreenManager.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend);
 
             HUD.Instance.RenderBasic(ScreenManager.SpriteBatch);
             if (mCurrState != GameStates.GAME_OVER)

@@ -271,7 +271,7 @@ namespace BRABEDOR.Screens
             ScreenManager.FadeBackBufferToBlack((TransitionAlpha * 2) / 3);
             Color color = Utility.WhiteAlpha(TransitionAlpha);
 
-            ScreenManager.SpriteBatch.Begin();
+            ScreenManager.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend);
 
             ScreenManager.SpriteBatch.Draw(mBaseTexture, mBasePosition, null, Utility.WhiteAlpha(TransitionAlpha), 0.0f, mBaseOrigin, Vector2.One, SpriteEffects.None, 0.0f);
 

@@ -177,7 +177,7 @@ namespace BRABEDOR.Screens
             border.Inflate((int)mBorder, (int)mBorder);
 
             // The colours are not premultiplied, like every WhiteAlpha tint.
-            ScreenManager.SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
+            ScreenManager.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend);
 
             ScreenManager.SpriteBatch.Draw(mBlankTexture, border, white);
             ScreenManager.SpriteBatch.Draw(mBlankTexture, mBoxRectangle, boxColor);

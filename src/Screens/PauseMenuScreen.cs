@@ -350,7 +350,7 @@ namespace BRABEDOR.Screens
             // Darken down any other screens that were drawn beneath the popup.
             ScreenManager.FadeBackBufferToBlack((TransitionAlpha * 2) / 3);
 
-            ScreenManager.SpriteBatch.Begin();
+            ScreenManager.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend);
 
             Color col = Utility.WhiteAlpha(TransitionAlpha);
             ScreenManager.SpriteBatch.Draw(mPauseScreen, mPauseScreenPosition + Vector2.UnitY * mInterp2, null, col, 0f, mPauseScreenOrigin, Vector2.One, SpriteEffects.None, 0f);

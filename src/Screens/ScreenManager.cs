@@ -199,7 +199,7 @@ namespace BRABEDOR.Screens
         {
             Viewport viewport = GraphicsDevice.Viewport;
 
-            mSpriteBatch.Begin();
+            mSpriteBatch.Begin(SpriteBlendMode.AlphaBlend);
             // Alpha is cast to byte, so it must be between 0 and 255.
             mSpriteBatch.Draw(mBlankTexture, new Rectangle(0, 0, viewport.Width, viewport.Height), new Color(0, 0, 0, (int)((byte)alpha)));
             mSpriteBatch.End();
@@ -224,7 +224,7 @@ namespace BRABEDOR.Screens
         /// </summary>
         public void DrawRectangle(Rectangle rectangle, Color color)
         {
-            SpriteBatch.Begin();
+            SpriteBatch.Begin(SpriteBlendMode.AlphaBlend);
 
             SpriteBatch.Draw(mBlankTexture, rectangle, color);
 

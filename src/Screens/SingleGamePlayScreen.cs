@@ -431,7 +431,7 @@ namespace BRABEDOR.Screens
                 ScreenManager.SpriteBatch.End();
             }
 
-            ScreenManager.SpriteBatch.Begin();
+            ScreenManager.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend);
             HUD.Instance.RenderBasic(ScreenManager.SpriteBatch);
 
             // Trick text is hidden once the results are shown.

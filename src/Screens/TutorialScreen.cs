@@ -291,7 +291,7 @@ namespace BRABEDOR.Screens
 
             // Darkens the screen underneath by up to two thirds of the current transition alpha.
             ScreenManager.FadeBackBufferToBlack(TransitionAlpha * 2 / 3);
-            ScreenManager.SpriteBatch.Begin();
+            ScreenManager.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend);
 
             //the 5 panels
             for (int i = 0; i < 5; i++)

@@ -176,7 +176,7 @@ namespace BRABEDOR.Screens
         {
             // The label is black with the transition alpha, so it fades together with the image.
             Color color = new Color(0, 0, 0, (int)(TransitionAlpha));
-            ScreenManager.SpriteBatch.Begin();
+            ScreenManager.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend);
             ScreenManager.SpriteBatch.Draw(mWarningImage, Vector2.Zero, Utility.WhiteAlpha(TransitionAlpha));
             // The button is drawn at 0.4 scale, with the label 50 pixels to its right.
             ScreenManager.SpriteBatch.Draw(mAButton, mAButtonPos, null, Utility.WhiteAlpha(TransitionAlpha), 0f, Vector2.Zero, 0.4f, SpriteEffects.None, 0);
