@@ -175,11 +175,10 @@ namespace BRABEDOR.Screens
         {
 
             // Start confirms the popup: the theme, name and size are written to MapEditorImport
-            // right after StartBlankMap is called.
+            // before StartBlankMap starts the loading thread that reads them.
             if(input.MenuStart)
             {
                 ScreenManager.RemoveScreen(this);
-                mMainMenu.StartBlankMap();
                 switch(mTheme)
                 {
                     case(Theme.LOWTOWN):
@@ -201,6 +200,7 @@ namespace BRABEDOR.Screens
                 MapEditorImport.MapHeight   = Convert.ToInt32(mMinHeight + (mMaxHeight - mMinHeight) * mSlider1Value);
                 // Width runs from 2000 to 5000; at 0.5 this is 2000 + 3000 * 0.5 = 3500.
                 MapEditorImport.MapWidth    = Convert.ToInt32(mMinWidth + (mMaxWidth - mMinWidth) * mSlider2Value);
+                mMainMenu.StartBlankMap();
             }
 
             // mInputDelay is in milliseconds and counts down by the last frame time until it
