@@ -94,7 +94,7 @@ namespace BRABEDOR.Tests
                 do
                 {
                     MenuPress(Buttons.DPadLeft);
-                } while ((int)MenuField("mSelectedEntry") != 0);
+                } while ((int)GameFixture.MenuField("mSelectedEntry") != 0);
 
                 // "Continue editing existing map?" B: Cancelled opens the creation screen.
                 mGame.Press(Buttons.A);
@@ -195,16 +195,11 @@ namespace BRABEDOR.Tests
             });
         }
 
-        static object MenuField(string name)
-        {
-            return typeof(MainMenuScreen).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-        }
-
         /// <summary>Presses a button once the main menu takes input (no fade, no cool-down).</summary>
         void MenuPress(Buttons button)
         {
             Func<bool> ready = () => mGame.Top<MainMenuScreen>().IsFinishedTransitioning &&
-                !(bool)MenuField("isFadingIn") && !(bool)MenuField("isFadingOut") && (float)MenuField("inputDelay") <= 1;
+                !(bool)GameFixture.MenuField("isFadingIn") && !(bool)GameFixture.MenuField("isFadingOut") && (float)GameFixture.MenuField("inputDelay") <= 1;
             mGame.StepUntil(ready, 300, "the menu taking input");
             mGame.Press(button);
             mGame.StepUntil(ready, 300, "the menu taking input");

@@ -470,12 +470,7 @@ namespace BRABEDOR.Tests
 
         static MainMenuState MenuState
         {
-            get { return (MainMenuState)Static("mCurrState"); }
-        }
-
-        static object Static(string name)
-        {
-            return typeof(MainMenuScreen).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            get { return (MainMenuState)GameFixture.MenuField("mCurrState"); }
         }
 
         static T Field<T>(object o, string name)
@@ -495,8 +490,8 @@ namespace BRABEDOR.Tests
         void WaitMenu(MainMenuState state)
         {
             mGame.StepUntil(() => mGame.Top<MainMenuScreen>() != null && mGame.Top<MainMenuScreen>().IsFinishedTransitioning
-                && MenuState == state && !(bool)Static("isFadingIn") && !(bool)Static("isFadingOut")
-                && (float)Static("inputDelay") <= 1, 900, "menu in " + state);
+                && MenuState == state && !(bool)GameFixture.MenuField("isFadingIn") && !(bool)GameFixture.MenuField("isFadingOut")
+                && (float)GameFixture.MenuField("inputDelay") <= 1, 900, "menu in " + state);
         }
 
         void MenuPress(Buttons button, MainMenuState state)
@@ -526,7 +521,7 @@ namespace BRABEDOR.Tests
             OpenMenuEntry(entry);
             WaitMenu(state);
             // The custom list comes back on the slot last chosen.
-            while ((int)Static("mCustomMenuSelect") > 0) MenuPress(Buttons.DPadLeft, state);
+            while ((int)GameFixture.MenuField("mCustomMenuSelect") > 0) MenuPress(Buttons.DPadLeft, state);
             for (int i = 0; i < slot; i++) MenuPress(Buttons.DPadRight, state);
         }
 

@@ -189,6 +189,14 @@ namespace BRABEDOR.Tests
             Step(2);
         }
 
+        /// <summary>
+        /// A private static field of the main menu (its state, fades and selections).
+        /// </summary>
+        public static object MenuField(string name)
+        {
+            return typeof(MainMenuScreen).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        }
+
         public T Top<T>() where T : GameScreen
         {
             return ScreenManager.Instance.GetScreens().LastOrDefault() as T;

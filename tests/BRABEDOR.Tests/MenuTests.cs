@@ -23,14 +23,9 @@ namespace BRABEDOR.Tests
             mGame = game;
         }
 
-        static object MenuField(string name)
-        {
-            return typeof(MainMenuScreen).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-        }
-
         static int Selected
         {
-            get { return (int)MenuField("mSelectedEntry"); }
+            get { return (int)GameFixture.MenuField("mSelectedEntry"); }
         }
 
         /// <summary>
@@ -39,10 +34,10 @@ namespace BRABEDOR.Tests
         void OpenMenu()
         {
             mGame.SignIn();
-            mGame.StepUntil(() => mGame.Top<MainMenuScreen>().IsFinishedTransitioning && !(bool)MenuField("isFadingIn"), 300, "title taking input");
+            mGame.StepUntil(() => mGame.Top<MainMenuScreen>().IsFinishedTransitioning && !(bool)GameFixture.MenuField("isFadingIn"), 300, "title taking input");
             mGame.Press(Buttons.Start);
-            mGame.StepUntil(() => (MainMenuState)MenuField("mCurrState") == MainMenuState.MENU_STATE
-                && !(bool)MenuField("isFadingIn") && !(bool)MenuField("isFadingOut"), 400, "main menu taking input");
+            mGame.StepUntil(() => (MainMenuState)GameFixture.MenuField("mCurrState") == MainMenuState.MENU_STATE
+                && !(bool)GameFixture.MenuField("isFadingIn") && !(bool)GameFixture.MenuField("isFadingOut"), 400, "main menu taking input");
         }
 
         /// <summary>
@@ -74,7 +69,7 @@ namespace BRABEDOR.Tests
             Assert.Equal(5, Selected);
 
             mGame.Press(Buttons.B);
-            mGame.StepUntil(() => (MainMenuState)MenuField("mCurrState") == MainMenuState.SHOWTIME_LOGO_STATE, 300, "title after B");
+            mGame.StepUntil(() => (MainMenuState)GameFixture.MenuField("mCurrState") == MainMenuState.SHOWTIME_LOGO_STATE, 300, "title after B");
             Assert.NotNull(mGame.Top<MainMenuScreen>());
         }
 
@@ -136,7 +131,7 @@ namespace BRABEDOR.Tests
             mGame.Press(Buttons.B);
             mGame.StepUntil(() => !mGame.Has<CreditsScreen>(), 60, "credits closed");
             Assert.NotNull(mGame.Top<MainMenuScreen>());
-            Assert.Equal(MainMenuState.MENU_STATE, (MainMenuState)MenuField("mCurrState"));
+            Assert.Equal(MainMenuState.MENU_STATE, (MainMenuState)GameFixture.MenuField("mCurrState"));
         }
 
         [Fact]

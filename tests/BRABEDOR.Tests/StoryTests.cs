@@ -76,11 +76,6 @@ namespace BRABEDOR.Tests
             return typeof(SingleGamePlayScreen).GetField("mCurrState", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen).ToString();
         }
 
-        static object MenuField(string name)
-        {
-            return typeof(MainMenuScreen).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-        }
-
         static void SetMenuField(string name, object value)
         {
             typeof(MainMenuScreen).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, value);
@@ -88,7 +83,7 @@ namespace BRABEDOR.Tests
 
         static MainMenuState MenuState()
         {
-            return (MainMenuState)MenuField("mCurrState");
+            return (MainMenuState)GameFixture.MenuField("mCurrState");
         }
 
         static string TopName()
@@ -121,7 +116,7 @@ namespace BRABEDOR.Tests
         void MenuIdle(string what)
         {
             mGame.StepUntil(() => mGame.Top<MainMenuScreen>() != null && mGame.Top<MainMenuScreen>().IsFinishedTransitioning
-                && !(bool)MenuField("isFadingIn") && !(bool)MenuField("isFadingOut"), 300, what);
+                && !(bool)GameFixture.MenuField("isFadingIn") && !(bool)GameFixture.MenuField("isFadingOut"), 300, what);
         }
 
         /// <summary>
@@ -178,7 +173,7 @@ namespace BRABEDOR.Tests
 
             // Level 2 is locked: the selector stays on level 1.
             Tap(Buttons.DPadRight);
-            Assert.Equal(0, (int)MenuField("mSelectedEntry"));
+            Assert.Equal(0, (int)GameFixture.MenuField("mSelectedEntry"));
 
             // In trial, level 4 asks to buy; accepting opens the marketplace, which buys nothing.
             mGame.Run(delegate
@@ -188,7 +183,7 @@ namespace BRABEDOR.Tests
             Tap(Buttons.DPadRight);
             Tap(Buttons.DPadRight);
             Tap(Buttons.DPadRight);
-            Assert.Equal(3, (int)MenuField("mSelectedEntry"));
+            Assert.Equal(3, (int)GameFixture.MenuField("mSelectedEntry"));
             Tap(Buttons.A);
             MessageBoxScreen buy = mGame.Top<MessageBoxScreen>();
             Assert.NotNull(buy);
@@ -269,12 +264,12 @@ namespace BRABEDOR.Tests
 
             // The three new stamps animate in, the selector moves to the unlocked level 2 and the
             // rank-up board counts the stars.
-            mGame.StepUntil(() => (int)MenuField("mStoryNewFlags") == 0, 200, "the new stamps");
+            mGame.StepUntil(() => (int)GameFixture.MenuField("mStoryNewFlags") == 0, 200, "the new stamps");
             Assert.False(ProgressTracker.Instance.StoryInfo[1].Locked);
             Assert.True(ProgressTracker.Instance.StoryInfo[2].Locked);
             mGame.StepUntil(() => TopName() == "CaravanRankupScreen", 60, "the rank-up board");
             mGame.Step(60);
-            Assert.Equal(1, (int)MenuField("mSelectedEntry"));
+            Assert.Equal(1, (int)GameFixture.MenuField("mSelectedEntry"));
         }
 
         [Fact]
