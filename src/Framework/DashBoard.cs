@@ -216,12 +216,13 @@ namespace BRABEDOR.Framework
         public void ShowStorageDeviceSelector()
         {
             // Only runs from NO_DEVICE, so calling this every frame opens the selector once. The
-            // state moves on before the callback fires.
+            // state moves on before the selector opens, so a callback that fires at once still
+            // leaves CLOSED_GUIDE.
             if (mStorageDevice == null && mContainerDeviceState == ContainerDeviceState.NO_DEVICE)
             {
+                mContainerDeviceState = ContainerDeviceState.OPENED_GUIDE;
                 Guide.BeginShowStorageDeviceSelector(
                     mInput.ActivePlayer, GetDevice, null);
-                mContainerDeviceState = ContainerDeviceState.OPENED_GUIDE;
                 // This player's gamertag later prefixes every save path, even if the active player
                 // changes.
                 mStoragePlayerIndex = mInput.ActivePlayer;
@@ -372,7 +373,9 @@ namespace BRABEDOR.Framework
         /// <param name="defaultText">default text</param>
         public void ShowKeyBoard(string dialogTitle, string description, string defaultText)
         {
-            if (!mWaitingForInput)
+            // While the Guide is visible the keyboard cannot be shown, so the request is dropped
+            // and can be made again.
+            if (!mWaitingForInput && !Guide.IsVisible)
             {
 
                 // Preloading the default means LastInput returns the default text if the player
@@ -380,12 +383,9 @@ namespace BRABEDOR.Framework
                 mWaitingForInput = true;
                 mNewInput = false;
                 mLastInput = defaultText;
-                if (!Guide.IsVisible)
-                {
-                    Guide.BeginShowKeyboardInput(
-                        mInput.ActivePlayer, dialogTitle, description,
-                        defaultText, KeyBoardCallBack, this);
-                }
+                Guide.BeginShowKeyboardInput(
+                    mInput.ActivePlayer, dialogTitle, description,
+                    defaultText, KeyBoardCallBack, this);
             }
         }
 

@@ -400,6 +400,9 @@ namespace BRABEDOR.Framework
 				this.mSoundLibrary[i].mAudioEngine.Dispose();
 			}
 			this.mSoundLibrary.Clear();
+			// Names and ids start again, so a library opened again gets a new, live id.
+			this.mSoundLibraryNames.Clear();
+			this.mSoundLibraryID = 0;
 		}
 
 		private class SoundLibrary

@@ -234,17 +234,21 @@ namespace BRABEDOR.Framework
             if (drawType == DrawType.FRONT_PROP)
             {
                 //Search for FrontAndBack Props
+                HashSet<Entity> drawnFronts = new HashSet<Entity>();
                 for (int i = (int)mDrawnLowerTile.X; i <= ((int)mDrawnUpperTile.X); ++i)
                 {
                     for (int j = (int)mDrawnLowerTile.Y; j <= ((int)mDrawnUpperTile.Y); ++j)
                     {
                         // Every entity in the FRONT_PROP layer is cast to FrontandBackProps;
-                        // nothing else may be added to that layer. This path skips the IsDrawn
-                        // check, so a ring spanning several visible tiles draws its front once per
-                        // tile.
+                        // nothing else may be added to that layer. IsDrawn is already set by the
+                        // back pass, so the set keeps a ring spanning several visible tiles from
+                        // drawing its front once per tile.
                         foreach (FrontandBackProps ent in mSpatialGrid[i, j, (int)drawType])
                         {
-                            ent.DrawFront();
+                            if (drawnFronts.Add(ent))
+                            {
+                                ent.DrawFront();
+                            }
                         }
                     }
                 }

@@ -107,9 +107,8 @@ namespace BRABEDOR.Framework
             set 
             {
                 mFPS = value;
-                // Only the seconds value is updated here; the millisecond value used by Update
-                // keeps the rate from construction.
                 mSPF = 1 / mFPS;
+                mMSPF = 1000 / mFPS;
             }
         }
 
@@ -378,13 +377,12 @@ namespace BRABEDOR.Framework
                 if (mFrameTime >= mMSPF)
                 {
                     // Subtracting instead of setting to zero keeps the extra time, e.g. frame time
-                    // 220 with 200 per frame leaves 20.
-                    mFrameTime -= (float)mMSPF;
+                    // 220 with 200 per frame leaves 20, to which this update's time is added.
+                    mFrameTime += deltaTime - (float)mMSPF;
                     NextFrame();
                 }
                 else
                 {
-                    // Time is added only on updates that do not advance a frame.
                     mFrameTime += deltaTime;
                 }
             }

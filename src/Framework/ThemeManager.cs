@@ -346,7 +346,7 @@ namespace BRABEDOR.Framework
             }
 
             // Draw left
-            for (int i = 1; i >= -numX; i--)
+            for (int i = -1; i >= -numX; i--)
             {
                 for (int j = numRows; j > 0; j--)
                 {
@@ -748,7 +748,7 @@ namespace BRABEDOR.Framework
                     case 2:
                         {
                             posY -= (int)GetWallData(2).UpperOffset;
-                            EntitiesManager.AddMiscEnt(new Wall2(new Vector2(height - this.GetWallData(1).XOffset + this.GetWallData(2).BoundingBoxes[0].Size.X * 0.5f - this.GetWallData(2).BoundingBoxes[0].Origin.X, posY + this.GetWallData(2).BoundingBoxes[0].Size.Y * 0.5f - this.GetWallData(2).BoundingBoxes[0].Origin.Y), 
+                            EntitiesManager.AddMiscEnt(new Wall2(new Vector2(height - this.GetWallData(2).XOffset + this.GetWallData(2).BoundingBoxes[0].Size.X * 0.5f - this.GetWallData(2).BoundingBoxes[0].Origin.X, posY + this.GetWallData(2).BoundingBoxes[0].Size.Y * 0.5f - this.GetWallData(2).BoundingBoxes[0].Origin.Y), 
                                 Vector2.One, 0.0f));
                             posY += (int)this.GetWallData(2).BoundingBoxes[0].Size.Y - (int)GetWallData(2).LowerOffset; 
                             prev = 2;
@@ -758,7 +758,7 @@ namespace BRABEDOR.Framework
                     case 3:
                         {
                             posY -= (int)GetWallData(3).UpperOffset;
-                            EntitiesManager.AddMiscEnt(new Wall3(new Vector2(height - this.GetWallData(1).XOffset + this.GetWallData(3).BoundingBoxes[0].Size.X * 0.5f - this.GetWallData(3).BoundingBoxes[0].Origin.X, posY + this.GetWallData(3).BoundingBoxes[0].Size.Y * 0.5f - this.GetWallData(3).BoundingBoxes[0].Origin.Y), 
+                            EntitiesManager.AddMiscEnt(new Wall3(new Vector2(height - this.GetWallData(3).XOffset + this.GetWallData(3).BoundingBoxes[0].Size.X * 0.5f - this.GetWallData(3).BoundingBoxes[0].Origin.X, posY + this.GetWallData(3).BoundingBoxes[0].Size.Y * 0.5f - this.GetWallData(3).BoundingBoxes[0].Origin.Y), 
                                 Vector2.One, 0.0f));
                             posY += (int)this.GetWallData(3).BoundingBoxes[0].Size.Y - (int)GetWallData(3).LowerOffset;
                             prev = 3;
@@ -843,7 +843,7 @@ namespace BRABEDOR.Framework
             // lower-right corner.
             this.mCurrentThemeSet.mNebulaPosition = this.mCurrentThemeSet.mMoonPosition - new Vector2(this.mCurrentThemeSet.mNebula.Width, 0);
             this.mCurrentThemeSet.mNebulaPosition2 = this.mCurrentThemeSet.mMoonPosition + new Vector2(this.mCurrentThemeSet.mMoon.Width, this.mCurrentThemeSet.mMoon.Height);
-            this.mCurrentThemeSet.mBlackHoleScale = new Vector2(MapWidth / this.mCurrentThemeSet.mBlackHole.Width * 1.25f, MapHeight / this.mCurrentThemeSet.mBlackHole.Height);
+            this.mCurrentThemeSet.mBlackHoleScale = new Vector2((float)MapWidth / this.mCurrentThemeSet.mBlackHole.Width * 1.25f, (float)MapHeight / this.mCurrentThemeSet.mBlackHole.Height);
             // The black hole is drawn from the map's bottom edge downward, stretched to roughly
             // the map size.
             this.mCurrentThemeSet.mBlackHolePosition = new Vector2(0.0f, MapHeight);

@@ -53,5 +53,25 @@ namespace BRABEDOR.Tests
             // End of input is the cancel: the popup keeps what it had.
             Assert.Equal("NOT SET", Keyboard("", "NOT SET"));
         }
+
+        [Fact]
+        public void KeyboardAskedWhileTheGuideIsOpenCanBeAskedAgain()
+        {
+            mGame.StepUntil(() => !DashBoard.Instance.IsGuideVisible, 60, "no Guide dialog open");
+            TextReader source = Guide.KeyboardSource;
+            try
+            {
+                // Another dialog is open: this request shows nothing, and a later one is taken.
+                Guide.KeyboardSource = new StringReader("");
+                mGame.Run(() => Guide.BeginShowKeyboardInput(Microsoft.Xna.Framework.PlayerIndex.One, "", "", "", null, null));
+                mGame.Run(() => DashBoard.Instance.ShowKeyBoard("Map Editor", "Enter name for the map.", "NOT SET"));
+                mGame.StepUntil(() => !DashBoard.Instance.IsGuideVisible, 60, "the other dialog closing");
+            }
+            finally
+            {
+                Guide.KeyboardSource = source;
+            }
+            Assert.Equal("Big Top", Keyboard("Big Top\n", "NOT SET"));
+        }
     }
 }

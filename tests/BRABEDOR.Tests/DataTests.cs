@@ -183,7 +183,79 @@ namespace BRABEDOR.Tests
             }
         }
 
+        [Fact]
+        public void SpritesPlayAtTheirFrameRate()
+        {
+            TestLevel.Load(mGame, TestLevel.Entity("ElectricHazard", 1024, 3000));
+            Sprite sprite = (Sprite)typeof(Entity).GetField("mSprite", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(EntitiesManager.GetHazard(0));
+
+            // Two seconds of play at 60 frames a second: the hazard's 12 frames a second, then 6.
+            Assert.InRange(FrameChanges(sprite, 120), 23, 24);
+            sprite.FPS = 6;
+            Assert.InRange(FrameChanges(sprite, 120), 11, 12);
+        }
+
+        [Fact]
+        public void LeftWallPiecesTakeTheirOwnXOffset()
+        {
+            TestLevel.Load(mGame, "");
+            ThemeManager theme = ThemeManager.Instance;
+            try
+            {
+                mGame.Run(delegate
+                {
+                    theme.GetWallData(2).XOffset = 40;
+                    theme.GetWallData(3).XOffset = 80;
+                    // The column is random: it is laid out until it holds both pieces.
+                    List<Entity> left = new List<Entity>();
+                    for (int i = 0; i < 50 && !(left.Any(e => e is Wall2) && left.Any(e => e is Wall3)); i++)
+                    {
+                        EntitiesManager.ClearMiscEntities();
+                        theme.SetTheme(theme.Theme, theme.MapWidth, theme.MapHeight);
+                        left = MiscEntities().Where(e => e.Position.X < theme.MapWidth / 2 && (e is Wall2 || e is Wall3)).ToList();
+                    }
+                    Assert.Contains(left, e => e is Wall2);
+                    Assert.Contains(left, e => e is Wall3);
+                    foreach (Entity wall in left)
+                    {
+                        WallData data = theme.GetWallData(wall is Wall2 ? 2 : 3);
+                        // The column line is 100 left of the map.
+                        Assert.Equal(-100 - data.XOffset + data.BoundingBoxes[0].Size.X * 0.5f - data.BoundingBoxes[0].Origin.X, wall.Position.X, 3);
+                    }
+                });
+            }
+            finally
+            {
+                mGame.Run(delegate
+                {
+                    theme.GetWallData(2).XOffset = 0;
+                    theme.GetWallData(3).XOffset = 0;
+                    EntitiesManager.ClearMiscEntities();
+                    theme.SetTheme(theme.Theme, theme.MapWidth, theme.MapHeight);
+                });
+            }
+        }
+
         #region Helpers
+        /// <summary>Steps the game frame by frame; returns how often the sprite's frame changed.</summary>
+        int FrameChanges(Sprite sprite, int frames)
+        {
+            int changes = 0;
+            for (int i = 0; i < frames; i++)
+            {
+                int frame = sprite.CurrentFrame;
+                mGame.Step();
+                if (sprite.CurrentFrame != frame) changes++;
+            }
+            return changes;
+        }
+
+        /// <summary>The theme's wall pieces and the other misc entities; the list is private.</summary>
+        static List<Entity> MiscEntities()
+        {
+            return (List<Entity>)typeof(EntitiesManager).GetField("mMiscEntitiesList", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        }
+
         string ContainerPath(int slot)
         {
             return mGame.Run(delegate
