@@ -115,8 +115,8 @@ namespace BRABEDOR.Screens
 
             // Initial layout for selection 0: slots show entries 4,5,0,1,2, the same as
             // UpdateUnlockTexture gives with mSelectedEntry at -2..+2.
-            mActiveUnlock1 = mUnlockTexture[3];
-            mActiveUnlock2 = mUnlockTexture[4];
+            mActiveUnlock1 = mUnlockTexture[4];
+            mActiveUnlock2 = mUnlockTexture[5];
             mActiveUnlock3 = mUnlockTexture[0];
             mActiveUnlock4 = mUnlockTexture[1];
             mActiveUnlock5 = mUnlockTexture[2];

@@ -17,8 +17,8 @@ namespace BRABEDOR.Screens
     class CutScreen : GameScreen
     {
         /// <summary>
-        /// State is static, so it survives into the next instance of this screen; a second showing
-        /// starts where the last one stopped unless these are reset.
+        /// State is static and shared by every instance; the constructor resets it, so each showing
+        /// starts from the beginning.
         /// </summary>
         static Vector2 backgroundPos = new Vector2(0.0f, 73.0f);
         static float mScrollSpeed = -0.5f;
@@ -57,6 +57,12 @@ namespace BRABEDOR.Screens
             this.TransitionOnTime = TimeSpan.FromSeconds(0.5);
             this.TransitionOffTime = TimeSpan.FromSeconds(0.5);
             this.IsPopup = false;
+            backgroundPos = new Vector2(0.0f, 73.0f);
+            mNarrationCounter = 0;
+            mTimeDelay = 0;
+            mFadeAlpha = 255;
+            mFadeIn = false;
+            mFadeTrigger = false;
             // Parsing happens at construction, before LoadGraphicsContent; Update and Draw index
             // these lists, so the file must hold at least one line.
             XMLopen("./Content/xml/cutSceenNarration.xml");

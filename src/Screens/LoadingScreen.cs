@@ -39,7 +39,7 @@ namespace BRABEDOR.Screens
         private bool mOtherScreensAreGone = false;
         private LoadScreen mLoadNextScreen = null;
         private Thread mWorkerThread = null;
-        private bool mLoadComplete;
+        private volatile bool mLoadComplete;
         static Texture2D mLoadingBackground;
         static Texture2D mLoadingSlinky;
         static Vector2 mSlinkyOrigin;

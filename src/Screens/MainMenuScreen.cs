@@ -434,6 +434,7 @@ namespace BRABEDOR.Screens
                 TutorialManager.Instance.Init();
 
                 SpatialGrid.Instance.Init(this.ScreenManager.GraphicsDevice);
+                mInit = true;
             }
 
             t_backgroundStars = ScreenManager.Content.Load<Texture2D>( "./texture/menu2/background_sky" );
@@ -1595,7 +1596,7 @@ namespace BRABEDOR.Screens
                         {
                             // The cursor returns to the remembered level while the map fades in.
                             mSelectedEntry = mStoryMenuSelect;
-                            if ((a_mBgStoryAlpha + a_mBgSpeed) < 255)
+                            if ((a_mBgStoryAlpha + (mSpecialFadeSpeed * deltaTime)) < 255)
                             {
                                 a_mBgStoryAlpha += (mSpecialFadeSpeed * deltaTime);
                             }
@@ -1621,7 +1622,7 @@ namespace BRABEDOR.Screens
                             // the caravan (back) or loads the selected level.
                             if (!mLoadLevel)
                             {
-                                if (a_mBgStoryAlpha - a_mBgSpeed > 0)
+                                if (a_mBgStoryAlpha - (mSpecialFadeSpeed * deltaTime) > 0)
                                 {
                                     a_mBgStoryAlpha -= (mSpecialFadeSpeed * deltaTime);
                                 }

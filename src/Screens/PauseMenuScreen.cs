@@ -243,14 +243,14 @@ namespace BRABEDOR.Screens
             }
 
             // Select and cancel are checked even while a move was just registered, since they sit
-            // outside the move/tutorial chain. Cancel behaves like Resume without resetting
-            // mDuration.
+            // outside the move/tutorial chain. Cancel behaves like Resume.
             if (input.MenuSelect)
             {
                 OnSelectEntry(mSelectedEntry);
             }
             else if (input.MenuCancel)
             {
+                mDuration = 0f;
                 ExitScreen();
             }
         }

@@ -273,6 +273,7 @@ namespace BRABEDOR.Screens
 
                         screen.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
                         otherScreenHasFocus = true;
+                        coveredByOtherScreen = !screen.IsPopup;
                     }
                     else if (!screen.IsPopup && coveredByOtherScreen == false)
                     {

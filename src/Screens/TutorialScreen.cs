@@ -76,7 +76,8 @@ namespace BRABEDOR.Screens
         int mLevel;
 
         /// <summary>
-        /// Set by the caller, and also forced true once the player pages onto the last panel.
+        /// Set by the caller, and also forced true once the last panel is shown (at once when there
+        /// is only one).
         /// </summary>
         bool mAllowSkip ;
 
@@ -123,6 +124,10 @@ namespace BRABEDOR.Screens
             foreach (string tex in tmp)
             {
                 mTutorialPanel.Add(ScreenManager.Content.Load<Texture2D>(tex));
+            }
+            if (mTutorialPanel.Count == 1)
+            {
+                mAllowSkip = true;
             }
             
             //active panel

@@ -102,6 +102,15 @@ namespace BRABEDOR.Tests
         }
 
         [Fact]
+        public void FullScreenOnTopHidesTheOneBeneath()
+        {
+            WarningScreen warning = mGame.Show(() => new WarningScreen());
+            mGame.Step(40);
+            mGame.Run(() => ScreenManager.Instance.AddScreen(new BuyScreen()));
+            mGame.StepUntil(() => warning.ScreenState == ScreenState.Hidden, 60, "the warning screen hidden under the buy screen");
+        }
+
+        [Fact]
         public void CreditsTurnByThemselvesAndWithLeftRightAndBReturnsToMenu()
         {
             OpenMenu();

@@ -368,6 +368,19 @@ namespace BRABEDOR.Tests
             Tap(Buttons.A);
             mGame.StepUntil(() => !mGame.Has<TutorialScreen>(), 60, "the tutorial closed");
             Assert.Equal("GAME_PLAY", PlayState(screen));
+
+            // A tutorial of one page is on its last page at once, so A leaves it.
+            TutorialManager tutorials = TutorialManager.Instance;
+            mGame.Run(delegate
+            {
+                tutorials.mTutorials[99] = tutorials.GetTutorialPanels(2).GetRange(0, 1);
+                tutorials.mTutorialDescription[99] = tutorials.GetTutorialDescription(2).GetRange(0, 1);
+                ScreenManager.Instance.AddScreen(new TutorialScreen(99, false));
+            });
+            mGame.Step(30);
+            Tap(Buttons.A);
+            mGame.StepUntil(() => !mGame.Has<TutorialScreen>(), 60, "the one-page tutorial closed");
+            mGame.Run(() => tutorials.mTutorials.Remove(99) && tutorials.mTutorialDescription.Remove(99));
         }
 
         [Fact]
