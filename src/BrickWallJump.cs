@@ -41,9 +41,9 @@ namespace BRABEDOR
             mSprite = new Sprite(ScreenManager.Instance.Content, "./texture/props/wall jump brick/wall_jump_brick_", 1, 15, 1, 5, Anchor.MID_MID);
             mSprite.Loop = false;
             FromData(mSprite, data);
-            // Here the scale is applied to width and height while the 25-unit offset is not
-            // scaled.
-            mGeom2 = GeomFactory.Instance.CreateRectangleGeom(PhysicsHelper.PhysicsSimulator, mBody, mSprite.Width * 0.35f * ScaleFactor.X, mSprite.Height * ScaleFactor.Y, Vector2.UnitX * 25, 0f);
+            // As in the other constructor: the sprite's size is already scaled, and the 25-unit
+            // offset is scaled here.
+            mGeom2 = GeomFactory.Instance.CreateRectangleGeom(PhysicsHelper.PhysicsSimulator, mBody, mSprite.Width * 0.35f, mSprite.Height, Vector2.UnitX * 25 * ScaleFactor.X, 0f);
             mGeom2.Collision = mGeom.Collision;
             mGeom2.CollisionResponseEnabled = false;
         }

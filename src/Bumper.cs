@@ -111,7 +111,7 @@ namespace BRABEDOR
                     Direction *= 10000;
                     // Pushes the touching geometry away from the bumper centre with a fixed force
                     // of 10000.
-                    geometry2.Body.ApplyForce(-Direction);
+                    geometry2.Body.ApplyForce(Direction);
                 }
             }
 

@@ -157,6 +157,7 @@ namespace BRABEDOR
             data.Body.Position = position;
             data.Body.Rotation = rotation;
             data.Origin = Vector2.Zero;   //centered at sprite center, at 400x100 scale use (-200, -50) for left and (200, -50) for right
+            data.ScaleFactor = scaleFactor;
             data.Visible = true;
             data.PhysicsScale = 1.0f;
             FromData(texture, data);

@@ -151,6 +151,8 @@ namespace BRABEDOR
             while (mDynamicallyAddedProps.Count > 0)
             {
                 mDynamicallyAddedProps[0].Dispose();
+                // A prop also queued for deletion is disposed here only, not again below.
+                mDynamicallyDeletedProps.Remove(mDynamicallyAddedProps[0]);
                 mDynamicallyAddedProps.RemoveAt(0);
             }
             mDynamicallyAddedProps.Clear();

@@ -22,7 +22,8 @@ namespace BRABEDOR
     {
         /// <summary>
         /// Shared across all entities: each new entity gets a depth 0.001 lower, so later-created
-        /// entities get a lower layer depth. After about 1000 entities the depth goes below zero.
+        /// entities get a lower layer depth. Below zero it wraps back up by one, so the depth
+        /// stays in the sprite batch's range of 0 to 1.
         /// </summary>
         protected static float mLastDepth = 1.0f;
 
@@ -49,6 +50,10 @@ namespace BRABEDOR
         {
             mType = type;
             mLastDepth -= 0.001f;
+            if (mLastDepth < 0.0f)
+            {
+                mLastDepth += 1.0f;
+            }
             mDepth = mLastDepth;
             mIsInit = false;
         }
@@ -64,6 +69,10 @@ namespace BRABEDOR
             mSprite.ScaleFactor = scaleFactor;
 
             mLastDepth -= 0.001f;
+            if (mLastDepth < 0.0f)
+            {
+                mLastDepth += 1.0f;
+            }
             mDepth = mLastDepth;
             mIsInit = true;
         }

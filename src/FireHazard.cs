@@ -134,14 +134,14 @@ namespace BRABEDOR
         }
 
         /// <summary>
-        /// Base reset runs first, then the position and rotation are restored from construction.
-        /// Rotation is written to the geometry, not to the body.
+        /// Base reset runs first, then the body's position and rotation are restored from
+        /// construction; the geometry and the fire follow the body.
         /// </summary>
         public override void Reset()
         {
             base.Reset();
             mBody.Position = mOriginalPosition;
-            mGeom.Rotation = mOriginalRotation;
+            mBody.Rotation = mOriginalRotation;
         }
 
         public override void Update(float elapsedMilliseconds)

@@ -189,7 +189,7 @@ namespace BRABEDOR
                 reflect.Normalize();
 
                 // if the reflection vector is invalid or too short, use the contact normal instead
-                if (float.IsNaN(reflect.X) || reflect.Length() < 1f)
+                if (float.IsNaN(reflect.X) || reflect.Length() < 0.5f)
                 {
                     // A character at rest has zero velocity, and normalizing zero gives NaN; the
                     // contact normal still pushes it away from the wall.

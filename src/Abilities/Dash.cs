@@ -153,8 +153,9 @@ namespace BRABEDOR.Abilities
                     // Lock velocity to that of the direction vector
                     mParent.CurrentRagdoll.ApplyLinearVelocity(mDashDirection * mDashingVelocity);
 
-                    // Play audio cue
-                    Sound.Instance.PlayCue("game", "slinky_dash");
+                    // Play audio cue, once, on the dash's first frame
+                    if (mDashDuration == dt)
+                        Sound.Instance.PlayCue("game", "slinky_dash");
                 }
                 else if (!mDashEnded)
                 {

@@ -371,8 +371,11 @@ namespace BRABEDOR.Gameplay
 			
 			this.mSpecialStar = false;
 			this.mCleanFinish = true;
+			this.mLivesLost = 0;
 			
+			Sound.Instance.StopCue(this.mChatterCue, AudioStopOptions.Immediate);
 			this.mChatterCue = 0;
+			Sound.Instance.StopCue(this.mBooCue, AudioStopOptions.Immediate);
 			this.mBooCue = 0;
 			BrickAcceleratorHard.StopSound();
 			
@@ -383,7 +386,9 @@ namespace BRABEDOR.Gameplay
 			
 			this.mPowerUpCollected = 0;
 			
+			Sound.Instance.StopCue(this.mElectricHazardAudioCue, AudioStopOptions.Immediate);
 			this.mElectricHazardAudioCue = 0;
+			Sound.Instance.StopCue(this.mFireHazardAudioCue, AudioStopOptions.Immediate);
 			this.mFireHazardAudioCue = 0;
 			
 			if (this.mGameScreen != null)
@@ -1281,9 +1286,8 @@ namespace BRABEDOR.Gameplay
 			{
 				ProgressTracker.Instance.SetAchievementValue(Achievements.SAFETY_NET, totalPowerUp);
 			}
-			// This uses an exact equality with the target, so a total that jumps past the target
-			// does not set the flag here.
-			if (totalPowerUp == powerUpTarget)
+			// A total that jumps past the target in one win sets the flag too.
+			if (totalPowerUp >= powerUpTarget)
 			{
 				ProgressTracker.Instance.SetAchievement(Achievements.SAFETY_NET, true);
 			}

@@ -66,12 +66,16 @@ namespace BRABEDOR.Tests
         {
             StoryTests.Ready(mGame);
             StoryTests.ShowLevel(mGame, 0, false);
+            // A life lost before a reset is not counted in the next run.
+            Hit(EntityType.ELECTRICHAZARD);
+            mGame.Run(() => GamePlayManager.Instance.ResetGame());
 
             // Every balloon, the secret star, on time, no life lost: five stars.
             Hit(EntityType.COLLECTABLES, 5);
             Hit(EntityType.COLLECTABLESTAR);
             Hit(EntityType.GOALPOST);
             Assert.Equal(GameCondition.WIN, GamePlayManager.Instance.GameCondition);
+            Assert.Equal(0u, ClearScreen.Instance.LivesLost);
             Assert.Equal(5, ClearScreen.Instance.StarsAwarded);
             Assert.Equal(5, ProgressTracker.Instance.StoryInfo[0].TotalStars);
 
@@ -110,11 +114,15 @@ namespace BRABEDOR.Tests
                     level.Completed = level.CollectedAll = level.FinishOnTime = level.SpecialStar = level.CleanFinish = true;
                 }
                 ProgressTracker.Instance.StoryInfo[3].Completed = ProgressTracker.Instance.StoryInfo[3].CleanFinish = true;
+                ProgressTracker.Instance.StoryInfo[3].PowerUpCollected = 9;
                 ProgressTracker.Instance.RefreshRank();
             });
             Assert.True(ProgressTracker.Instance.StoryInfo[18].Locked);
             StoryTests.ShowLevel(mGame, 0, false);
+            // Two power-ups take the total from 9 past the safety net's 10.
+            Hit(EntityType.COLLECTABLEHEALTH, 2);
             Hit(EntityType.GOALPOST);
+            Assert.True(ProgressTracker.Instance.GetAchievement(Achievements.SAFETY_NET));
             Assert.False(ProgressTracker.Instance.StoryInfo[1].Locked);
             Assert.True(ProgressTracker.Instance.StoryInfo[2].Locked);
             Assert.Equal(Rank.MAGNIFICENT, ProgressTracker.Instance.Rank);

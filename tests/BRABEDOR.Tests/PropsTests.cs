@@ -1,8 +1,12 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Xunit;
+
+using FarseerGames.FarseerPhysics.Collisions;
+using FarseerGames.FarseerPhysics.Dynamics;
 
 using BRABEDOR.Framework;
 using BRABEDOR.Particles;
@@ -72,6 +76,39 @@ namespace BRABEDOR.Tests
 
             Assert.InRange(zoomedOut, 0.74f, 0.77f);
             Assert.True(Camera.Instance.Scale > 0.98f, "camera scale " + Camera.Instance.Scale);
+        }
+
+        [Fact]
+        public void MapPropsGetScaledSensorsAndLayerDepthsInRange()
+        {
+            // As after about a thousand entities made by earlier loads.
+            typeof(Entity).GetField("mLastDepth", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0.0005f);
+            LoadLevel(Entity("BrickWallJump", 1024, 3000).Replace("ScaleFactor=\"1,1\"", "ScaleFactor=\"2,2\""));
+            List<Props> props = Enumerable.Range(0, EntitiesManager.PropCount).Select(EntitiesManager.GetProp).ToList();
+            FieldInfo depth = typeof(Entity).GetField("mDepth", BindingFlags.NonPublic | BindingFlags.Instance);
+            Assert.All(props, p => Assert.InRange((float)depth.GetValue(p), 0f, 1f));
+
+            // The wall-jump sensor of a brick at twice the size: 35% of its width, 25 units
+            // times the scale to the side, as the editor's bricks have it.
+            BrickWallJump brick = props.OfType<BrickWallJump>().Single();
+            Geom sensor = (Geom)typeof(BrickWallJump).GetField("mGeom2", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(brick);
+            Vector2 halfSize = (Vector2)typeof(Geom).GetField("mHalfSize", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(sensor);
+            Assert.Equal(brick.Position.X + 50, sensor.Position.X, 2);
+            Assert.Equal(brick.Width * 0.35f, halfSize.X * 2, 2);
+        }
+
+        [Fact]
+        public void BumperPushesTheRagdollAway()
+        {
+            Character character = LoadLevel(Entity("Bumper", 1024, 3000));
+            Bumper bumper = Enumerable.Range(0, EntitiesManager.PropCount).Select(EntitiesManager.GetProp).OfType<Bumper>().Single();
+
+            mGame.Run(() => character.SoftSpawn(new Vector2(1024, 2800)));
+            Assert.True(Play(100, () => bumper.Hit) < 100, "never reached the bumper");
+            // The touching part's force for the next step: the bumper's push, away from its centre.
+            Body part = Enumerable.Range(0, 10).Select(character.CurrentRagdoll.GetBody).OrderBy(b => (b.Position - bumper.Position).Length()).First();
+            Vector2 force = (Vector2)typeof(Body).GetField("mForce", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(part);
+            Assert.True(Vector2.Dot(Vector2.Normalize(force), Vector2.Normalize(part.Position - bumper.Position)) > 0.9f, "pushed with " + force);
         }
 
         #region Helpers
