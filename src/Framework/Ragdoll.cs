@@ -349,6 +349,7 @@ namespace BRABEDOR.Framework
                 if (bodyNode.Name == "bodyPart")
                 {
                     bodyPart = new BodyPart();
+                    name = "default";
                     foreach (XmlAttribute attribute in bodyNode.Attributes)
                     {
                         switch (attribute.Name)
@@ -438,8 +439,7 @@ namespace BRABEDOR.Framework
 
                     mBodyParts.Add(bodyPart);
                     // Dictionary.Add throws on a duplicate name. A part with no name attribute
-                    // reuses the previous part's name (or "default" for the first one), so two
-                    // unnamed parts also throw.
+                    // is stored as "default", so two unnamed parts also throw.
                     mBodyPartName.Add(name, mBodyParts.Count - 1);
                 }
             }
@@ -465,6 +465,7 @@ namespace BRABEDOR.Framework
                 if (jointPartNode.Name == "joint")
                 {
                     jointPart = new JointPart();
+                    name = "default";
                     foreach (XmlAttribute attribute in jointPartNode.Attributes)
                     {
                         switch (attribute.Name)
@@ -504,8 +505,8 @@ namespace BRABEDOR.Framework
                     }
 
                     mJointParts.Add(jointPart);
-                    // Unnamed joints reuse the previous joint's name in the same way, so a
-                    // duplicate here throws ArgumentException.
+                    // Unnamed joints are stored as "default" in the same way, so a duplicate
+                    // here throws ArgumentException.
                     mJointName.Add(name, mJointParts.Count - 1);
                 }
             }
@@ -522,6 +523,7 @@ namespace BRABEDOR.Framework
                 if (animationNode.Name == "animation")
                 {
                     animation = new Animation();
+                    name = "default";
                     foreach (XmlAttribute attribute in animationNode.Attributes)
                     {
                         switch (attribute.Name)
@@ -533,8 +535,8 @@ namespace BRABEDOR.Framework
 
                             case "fps":
                                 // If fps is 0, SPF becomes infinity and frames never advance. If
-                                // the attribute is left out, SPF stays 0 even though FPS defaults
-                                // to 15.
+                                // the attribute is left out, FPS and SPF keep their defaults of 15
+                                // frames a second.
                                 animation.FPS = Convert.ToInt32(attribute.Value);
                                 animation.SPF = 1.0f / animation.FPS;
                                 break;
@@ -559,8 +561,8 @@ namespace BRABEDOR.Framework
                     }
 
                     mAnimations.Add(animation);
-                    // Animations follow the same rule: an unnamed or duplicate name makes Add
-                    // throw.
+                    // Animations follow the same rule: a second unnamed or a duplicate name
+                    // makes Add throw.
                     mAnimationName.Add(name, mAnimations.Count - 1);
                 }
             }
@@ -683,8 +685,8 @@ namespace BRABEDOR.Framework
                 return;
             }
             // This finds the nearest keyframe at or before the current frame and the first one
-            // after it. Past the last keyframe, nextKeyFrame stays 0, so the blend goes back
-            // toward frame 0.
+            // after it. Past the last keyframe, nextKeyFrame is that keyframe too, so its pose is
+            // held.
             int prevKeyFrame = 0;
             int nextKeyFrame = 0;
             for (int i = 0; i < mAnimations[mCurrentAnimation].KeyFrameIndex.Count; i ++)
@@ -692,6 +694,7 @@ namespace BRABEDOR.Framework
                 if (mAnimations[mCurrentAnimation].KeyFrameIndex[i] <= mCurrentFrame)
                 {
                     prevKeyFrame = mAnimations[mCurrentAnimation].KeyFrameIndex[i];
+                    nextKeyFrame = prevKeyFrame;
                 }
                 if (mAnimations[mCurrentAnimation].KeyFrameIndex[i] > mCurrentFrame)
                 {
@@ -776,7 +779,7 @@ namespace BRABEDOR.Framework
                         mJointParts[i].AngleJoint = FarseerGames.FarseerPhysics.Dynamics.JointFactory.Instance.CreateAngleJoint(mPhysicsSimulator,
                             mJointParts[i].BodyPart0.PhyBody, mJointParts[i].BodyPart1.PhyBody);
                     }
-                    else if (mJointParts[i].AngleLimitJoint == null)
+                    else if ((mJointParts[i].UpperLimit != 0 || mJointParts[i].LowerLimit != 0) && mJointParts[i].AngleLimitJoint == null)
                     {
                         mJointParts[i].AngleLimitJoint = FarseerGames.FarseerPhysics.Dynamics.JointFactory.Instance.CreateAngleLimitJoint(mPhysicsSimulator,
                         mJointParts[i].BodyPart0.PhyBody, mJointParts[i].BodyPart1.PhyBody, MathHelper.ToRadians(mJointParts[i].LowerLimit), MathHelper.ToRadians(mJointParts[i].UpperLimit));
@@ -937,11 +940,13 @@ namespace BRABEDOR.Framework
                 {
                     mPhysicsSimulator.Remove(jointPart.AngleLimitJoint);
                     jointPart.AngleLimitJoint.Dispose();
+                    jointPart.AngleLimitJoint = null;
                 }
                 if (jointPart.AngleJoint != null)
                 {
                     mPhysicsSimulator.Remove(jointPart.AngleJoint);
                     jointPart.AngleJoint.Dispose();
+                    jointPart.AngleJoint = null;
                 }
 
                 // Joints are rebuilt at the new pose, because the old revolute anchors would pull
@@ -950,7 +955,7 @@ namespace BRABEDOR.Framework
                     position + mWorldOffset + Utility.RotatePoint(jointPart.Anchor, rotation) * mScale);
 
                 // All three joint kinds were removed above, so the zero/zero rule decides again
-                // which angle joint exists, whether or not an animation is running.
+                // which angle joint exists; a running animation gets its AngleJoints back below.
                 if (jointPart.UpperLimit == 0 && jointPart.LowerLimit == 0)
                 {
                     jointPart.AngleJoint = FarseerGames.FarseerPhysics.Dynamics.JointFactory.Instance.CreateAngleJoint(mPhysicsSimulator, jointPart.BodyPart0.PhyBody, jointPart.BodyPart1.PhyBody);
@@ -961,6 +966,10 @@ namespace BRABEDOR.Framework
                         MathHelper.ToRadians(jointPart.LowerLimit), MathHelper.ToRadians(jointPart.UpperLimit));
                 }
                 mTargetAngle.Add(jointPart.BodyPart1.PhyBody.Rotation - jointPart.BodyPart0.PhyBody.Rotation);
+            }
+            if (mAnimating)
+            {
+                EnableRagDoll(false);
             }
         }
 
@@ -993,11 +1002,13 @@ namespace BRABEDOR.Framework
                 {
                     mPhysicsSimulator.Remove(jointPart.AngleLimitJoint);
                     jointPart.AngleLimitJoint.Dispose();
+                    jointPart.AngleLimitJoint = null;
                 }
                 if (jointPart.AngleJoint != null)
                 {
                     mPhysicsSimulator.Remove(jointPart.AngleJoint);
                     jointPart.AngleJoint.Dispose();
+                    jointPart.AngleJoint = null;
                 }
 
                 jointPart.RevoluteJoint = FarseerGames.FarseerPhysics.Dynamics.JointFactory.Instance.CreateRevoluteJoint(mPhysicsSimulator, 
@@ -1014,6 +1025,10 @@ namespace BRABEDOR.Framework
                         MathHelper.ToRadians(jointPart.LowerLimit), MathHelper.ToRadians(jointPart.UpperLimit));
                 }
                 mTargetAngle.Add(jointPart.BodyPart1.PhyBody.Rotation - jointPart.BodyPart0.PhyBody.Rotation);
+            }
+            if (mAnimating)
+            {
+                EnableRagDoll(false);
             }
         }
 
@@ -1139,9 +1154,8 @@ namespace BRABEDOR.Framework
             }
             for (int i = 0; i < mJointParts.Count; i++)
             {
-                // Only the AngleJoint and RevoluteJoint are removed; any AngleLimitJoint stays in
-                // the joint list.
                 PhysicsHelper.PhysicsSimulator.JointList.Remove(mJointParts[i].AngleJoint);
+                PhysicsHelper.PhysicsSimulator.JointList.Remove(mJointParts[i].AngleLimitJoint);
                 PhysicsHelper.PhysicsSimulator.JointList.Remove(mJointParts[i].RevoluteJoint);
             }
         }
@@ -1217,7 +1231,7 @@ namespace BRABEDOR.Framework
             public string Name = "";
             public int FPS = 15;
             public int Frame = 15;
-            public float SPF;
+            public float SPF = 1.0f / 15;
             //key is the frame index
             public Dictionary<int, KeyFrame> KeyFrames = new Dictionary<int, KeyFrame>();
             /// <summary>

@@ -139,6 +139,58 @@ namespace BRABEDOR.Tests
             Assert.False(Enumerable.Range(0, EntitiesManager.PropCount).Select(EntitiesManager.GetProp).OfType<Collectable>().Single().Hit);
         }
 
+        [Fact]
+        public void RagdollJointsKeepTheirKindThroughAnimationMovesAndDelete()
+        {
+            Character character = LoadLevel("");
+            Ragdoll ragdoll = TestRagdoll(character), other = TestRagdoll(character);
+            string[] animated = { "AngleJoint", "AngleJoint" };
+
+            // Stopping gives the limited (unnamed) joint its limit back and leaves the free one free.
+            mGame.Run(() => { ragdoll.Play("wave"); ragdoll.Stop(); });
+            Assert.Equal(new[] { "AngleJoint", "AngleLimitJoint" }, AngleJointsInWorld(ragdoll));
+
+            // Joints rebuilt by a match or a move while playing stay driven, and after the next Play.
+            mGame.Run(() => { ragdoll.Play("wave"); ragdoll.Update(16f); ragdoll.MatchRagDoll(other); ragdoll.Update(16f); ragdoll.Play("wave"); });
+            Assert.Equal(animated, AngleJointsInWorld(ragdoll));
+            mGame.Run(() => { ragdoll.Update(16f); ragdoll.SetPosition(new Vector2(600, 1200), Vector2.One, 0f); ragdoll.Update(16f); ragdoll.Play("wave"); });
+            Assert.Equal(animated, AngleJointsInWorld(ragdoll));
+
+            // Deleting the limp rig takes all its joints out of the world.
+            mGame.Run(() => { ragdoll.Stop(); ragdoll.Delete(); other.Delete(); });
+            Assert.Equal(new[] { "", "" }, AngleJointsInWorld(ragdoll));
+        }
+
+        [Fact]
+        public void RagdollAnimationStaysBetweenItsKeyframes()
+        {
+            Ragdoll ragdoll = TestRagdoll(LoadLevel(""));
+            List<Vector3> targets = mGame.Run(delegate
+            {
+                // (frame, degrees of joint 0, degrees of joint 1) after each update of 16 ms.
+                List<Vector3> list = new List<Vector3>();
+                ragdoll.Loop = true;
+                ragdoll.Play("wave");
+                for (int i = 0; i < 100; i++)
+                {
+                    ragdoll.Update(16f);
+                    float[] angles = JointParts(ragdoll).Select(part => MathHelper.ToDegrees(((AngleJoint)part.GetType().GetField("AngleJoint").GetValue(part)).TargetAngle)).ToArray();
+                    list.Add(new Vector3(ragdoll.CurrentFrame, angles[0], angles[1]));
+                }
+                return list;
+            });
+
+            // At 15 fps (the default) a frame lasts 6 updates (the one that moves on adds no time).
+            Assert.InRange(targets.FindIndex(t => t.X == 9), 50, 60);
+            foreach (Vector3 t in targets)
+            {
+                // Joint 0 goes from 0 to 40 degrees and joint 1 from 10 to -20, then they hold (a
+                // frame's time can run one update past its end).
+                Assert.InRange(t.Y, -5f, 45f);
+                Assert.InRange(t.Z, -25f, 15f);
+            }
+        }
+
         #region Helpers
         static string Entity(string name, float x, float y, float rotation = 0f)
         {
@@ -173,6 +225,41 @@ namespace BRABEDOR.Tests
                 mass += ragdoll.GetBody(i).Mass;
             }
             return momentum / mass;
+        }
+
+        /// <summary>
+        /// An arm rig at (600,1000): a free shoulder, a limited wrist with no name, and "wave", an
+        /// animation of 10 frames with no fps and keyframes at frames 0 and 4 only.
+        /// </summary>
+        Ragdoll TestRagdoll(Character character)
+        {
+            string file = Path.Combine(GameFixture.SaveDir, "test-ragdoll.xml");
+            File.WriteAllText(file, "<ragdoll origin=\"0,0\">\n<bodyPartCollection>\n" +
+                "<bodyPart name=\"Body\" size=\"20,40\" />\n" +
+                "<bodyPart name=\"Arm\" size=\"10,30\" position=\"0,-40\" />\n" +
+                "<bodyPart name=\"Hand\" size=\"10,20\" position=\"0,-70\" />\n" +
+                "</bodyPartCollection>\n<jointCollection>\n" +
+                "<joint name=\"shoulder\" body0=\"Body\" body1=\"Arm\" anchor=\"0,-20\" />\n" +
+                "<joint body0=\"Arm\" body1=\"Hand\" anchor=\"0,-55\" lowerLimit=\"-30\" upperLimit=\"30\" />\n" +
+                "</jointCollection>\n<animationCollection>\n<animation name=\"wave\" framecount=\"10\">\n" +
+                "<keyframe frame=\"0\"><jointKey rotation=\"0\" /><jointKey rotation=\"10\" /></keyframe>\n" +
+                "<keyframe frame=\"4\"><jointKey rotation=\"40\" /><jointKey rotation=\"-20\" /></keyframe>\n" +
+                "</animation>\n</animationCollection>\n</ragdoll>\n");
+            return mGame.Run(() => new Ragdoll(mGame.Game.GraphicsDevice, mGame.Game.Content, PhysicsHelper.PhysicsSimulator,
+                file, new Vector2(600, 1000), 0f, Vector2.One, "Body", character));
+        }
+
+        /// <summary>The ragdoll's joint parts (a private nested class), in file order.</summary>
+        static List<object> JointParts(Ragdoll ragdoll)
+        {
+            return ((System.Collections.IEnumerable)typeof(Ragdoll).GetField("mJointParts", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ragdoll)).Cast<object>().ToList();
+        }
+
+        /// <summary>For each joint part, which of its angle joints are in the world ("" for none).</summary>
+        string[] AngleJointsInWorld(Ragdoll ragdoll)
+        {
+            return mGame.Run(() => JointParts(ragdoll).Select(part => string.Join("+", new[] { "AngleJoint", "AngleLimitJoint" }.Where(kind =>
+                PhysicsHelper.PhysicsSimulator.JointList.Contains((Joint)part.GetType().GetField(kind).GetValue(part))))).ToArray());
         }
 
         #endregion
