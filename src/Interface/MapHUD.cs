@@ -381,9 +381,9 @@ namespace BRABEDOR.Interface
                     spriteBatch.DrawString(mSpriteFont, mPropName, mPropPosition, Color.White, 0.0f, Vector2.Zero, Vector2.One, SpriteEffects.None, 0.0f);
                 }
 
-                // The notice is scaled by 1.3 but measured at scale 1, so it is offset by half its
-                // unscaled width. It is drawn every frame and is invisible only while alpha is 0.
-                spriteBatch.DrawString(mSpriteFont, mNotificationString, mNotificationPosition - (mSpriteFont.MeasureString(mNotificationString)).X * Vector2.UnitX * 0.5f, new Color(180, 180, 180, (int)(Convert.ToByte(mNotificationFadeAlpha))), 0.0f, Vector2.Zero, Vector2.One * 1.3f, SpriteEffects.None, 0.0f);
+                // The notice is scaled by 1.3, so it is offset by half its scaled width. It is drawn
+                // every frame and is invisible only while alpha is 0.
+                spriteBatch.DrawString(mSpriteFont, mNotificationString, mNotificationPosition - (mSpriteFont.MeasureString(mNotificationString)).X * Vector2.UnitX * 0.5f * 1.3f, new Color(180, 180, 180, (int)(Convert.ToByte(mNotificationFadeAlpha))), 0.0f, Vector2.Zero, Vector2.One * 1.3f, SpriteEffects.None, 0.0f);
             }
         }
 

@@ -26,25 +26,34 @@ namespace BRABEDOR.Mapeditor
         {
             if (DashBoard.Instance.OpenContainer())
             {
-                FileStream file = File.Create(filename, 512);
-                XmlWriterSettings settings = new XmlWriterSettings { Indent = true, Encoding = System.Text.Encoding.UTF8 };
+                FileStream file = null;
+                try
+                {
+                    file = File.Create(filename, 512);
+                    XmlWriterSettings settings = new XmlWriterSettings { Indent = true, Encoding = System.Text.Encoding.UTF8 };
 
-                mXmlWriter = XmlWriter.Create(file, settings);
-                // The declaration is written by hand as a processing instruction, with UTF-8 to
-                // match the writer settings.
-                mXmlWriter.WriteProcessingInstruction("xml", "version='1.0' encoding='UTF-8'");
-                mXmlWriter.WriteStartElement("Map");
-                mXmlWriter.WriteStartAttribute("name");
-                mXmlWriter.WriteValue(mapName);
-                mXmlWriter.WriteEndAttribute();
-                WriteOutWinningCondition();
-                WriteOutTheme();
-                WriteOutProps();
-                mXmlWriter.WriteEndElement();
+                    mXmlWriter = XmlWriter.Create(file, settings);
+                    // The declaration is written by hand as a processing instruction, with UTF-8 to
+                    // match the writer settings.
+                    mXmlWriter.WriteProcessingInstruction("xml", "version='1.0' encoding='UTF-8'");
+                    mXmlWriter.WriteStartElement("Map");
+                    mXmlWriter.WriteStartAttribute("name");
+                    mXmlWriter.WriteValue(mapName);
+                    mXmlWriter.WriteEndAttribute();
+                    WriteOutWinningCondition();
+                    WriteOutTheme();
+                    WriteOutProps();
+                    mXmlWriter.WriteEndElement();
 
-                mXmlWriter.Flush();
-                file.Close();
-                DashBoard.Instance.CloseContainer();
+                    mXmlWriter.Flush();
+                }
+                finally
+                {
+                    // The file and the container are closed even when a write step throws.
+                    if (file != null)
+                        file.Close();
+                    DashBoard.Instance.CloseContainer();
+                }
             }
         }
 

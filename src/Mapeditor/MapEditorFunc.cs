@@ -312,11 +312,9 @@ namespace BRABEDOR.Mapeditor
 
                 case EntityType.GRABBER:
                     mGrabber.Position = MapEditorCursor.Instance.Position;
-                    // Writing to ScaleValue rather than only to the preview locks the shared scale
-                    // at 0.5 while the grabber is selected, and that value stays after switching
-                    // to another type.
-                    ScaleValue = 0.5f * new Vector2(1, 1);
-                    mGrabber.ScaleFactor = ScaleValue;
+                    // The grabber is always placed at scale 0.5; only its preview is set, so the
+                    // shared scale is left as it is for the other types.
+                    mGrabber.ScaleFactor = 0.5f * new Vector2(1, 1);
                     break;
 
                 case EntityType.COLLECTABLES:

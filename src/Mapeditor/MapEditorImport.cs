@@ -87,24 +87,26 @@ namespace BRABEDOR.Mapeditor
                     string oldMapName = mFilename;
 
                     // Physics and entities are cleared first because the recursive Open already
-                    // spawns the template's objects into the world.
-                    PhysicsSimulator.Clear();
+                    // spawns the template's objects into the world. Before the first map of the
+                    // run there is no simulator yet.
+                    if (PhysicsSimulator != null)
+                        PhysicsSimulator.Clear();
                     EntitiesManager.ClearAllEntities();
 
                     MapEditorImport.Open(MapEditorImport.mBlankMap, gameScreen);
-                    // Writes the just-loaded template out under the requested name, so the later
-                    // Load of mFilename reads a copy of the template.
+                    // Writes the just-loaded template out under the requested name, so the next
+                    // load of that name reads a copy of the template.
                     MapEditorExport.SaveAs(oldMapName, "NOT SET");
-                    // This reloads the template into this call's own document, so the loop below
-                    // reads the template's "Map" nodes and spawns its entities a second time.
-                    xmlDoc.Load(mFilename);
+                    // The recursive Open has already spawned the template's entities.
+                    return;
                 }
             }
             else
             {
+                bool containerOpen = false;
+                Stream fileStream = null;
                 try 
                 {
-                    bool containerOpen = false;
                     string filePath;
                     if (mCustomMapFlag)
                     {
@@ -116,13 +118,13 @@ namespace BRABEDOR.Mapeditor
                     else
                         filePath = Path.Combine(StorageContainer.TitleLocation, mFilename);
                     
-                    Stream fileStream = File.Open(filePath, FileMode.Open, FileAccess.Read);
+                    fileStream = File.Open(filePath, FileMode.Open, FileAccess.Read);
                     XmlReader xmlReader = XmlReader.Create(fileStream);
 
                     xmlDoc.Load(xmlReader);
 
-                    // The stream is closed only on the success path; if Load throws, the catch
-                    // below runs with the stream left open.
+                    // On this path the stream and container are closed here; if Load throws, the
+                    // catch below closes them.
                     fileStream.Flush();
                     fileStream.Close();
                     fileStream.Dispose();
@@ -135,20 +137,28 @@ namespace BRABEDOR.Mapeditor
                 } 
                 catch (Exception)
                 {
+                    if (fileStream != null)
+                        fileStream.Close();
+                    if (containerOpen)
+                        DashBoard.Instance.CloseContainer();
+
                     // Any failure to open or parse the file, such as a missing map, falls back to
-                    // the blank template, the same as an explicit blank-map request.
+                    // the blank template, the same as an explicit blank-map request; the template
+                    // is saved under the name only when no file of that name exists.
                     if (mCustomMapFlag)
                         Open(MapEditorImport.mBlankMap, gameScreen);
                     else
                     {
                         string oldMapName = mFilename;
 
-                        PhysicsSimulator.Clear();
+                        if (PhysicsSimulator != null)
+                            PhysicsSimulator.Clear();
                         EntitiesManager.ClearAllEntities();
 
                         MapEditorImport.Open(MapEditorImport.mBlankMap, gameScreen);
-                        MapEditorExport.SaveAs(oldMapName, "NOT SET");
-                        xmlDoc.Load(mFilename);
+                        if (!File.Exists(oldMapName))
+                            MapEditorExport.SaveAs(oldMapName, "NOT SET");
+                        return;
                     }
                 }
             }

@@ -443,6 +443,29 @@ namespace BRABEDOR.Tests
             });
         }
 
+        [Fact]
+        public void StoryMapMissingAskedBlankOrBrokenPlaysTheTemplateOnceAndKeepsABrokenFile()
+        {
+            const string Broken = "<Map><Theme Name=";
+            string file = Path.Combine(GameFixture.SaveDir, "broken-level.xml");
+            bool firstRun = ProgressTracker.Instance.StoryInfo[0].FirstRun;
+            Behind(delegate
+            {
+                if (File.Exists(file)) File.Delete(file);
+                foreach (string text in new[] { null, "blank", Broken })
+                {
+                    if (text == Broken) File.WriteAllText(file, Broken);
+                    mGame.Run(() => MapEditorImport.LoadBlankMap = text == "blank");
+                    mGame.Show(() => new MainMenuScreen(MainMenuState.SHOWTIME_LOGO_STATE));
+                    mGame.Show(() => new SingleGamePlayScreen(0, file, false));
+                    Assert.Single(Props().OfType<Cannon>());
+                    Assert.Single(Props().OfType<GoalPost>());
+                }
+                Assert.Equal(Broken, File.ReadAllText(file));
+            });
+            ProgressTracker.Instance.StoryInfo[0].FirstRun = firstRun;
+        }
+
         #endregion
 
         #region Helpers
