@@ -343,7 +343,7 @@ namespace BRABEDOR.Framework
         private void ReadBodyPartElement(XmlNode xmlNode)
         {
             BodyPart bodyPart;
-            string name = "default";
+            string name;
             foreach (XmlNode bodyNode in xmlNode.ChildNodes)
             {
                 if (bodyNode.Name == "bodyPart")
@@ -459,7 +459,7 @@ namespace BRABEDOR.Framework
         private void ReadJointPartElement(XmlNode xmlNode)
         {
             JointPart jointPart;
-            string name = "default";
+            string name;
             foreach (XmlNode jointPartNode in xmlNode.ChildNodes)
             {
                 if (jointPartNode.Name == "joint")
@@ -517,7 +517,7 @@ namespace BRABEDOR.Framework
         {
             Animation animation;
             KeyFrame keyFrame;
-            string name = "default";
+            string name;
             foreach (XmlNode animationNode in xmlNode.ChildNodes)
             {
                 if (animationNode.Name == "animation")
