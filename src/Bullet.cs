@@ -219,7 +219,7 @@ namespace BRABEDOR
             mGrabScaleFactor = scaleFactor * 0.5f;
             setHandLength(mMinHandLength);
 
-            mDirection = new Vector2((float)Utility.CosRadians(rotation), (float)Utility.SinRadians(rotation));
+            mDirection = new Vector2(Utility.CosRadians(rotation), Utility.SinRadians(rotation));
 
             // Assumes CharacterList holds at least one character, and index 0 is the player.
             Vector2 diff = EntitiesManager.CharacterList[0].Position - Position;
@@ -356,8 +356,8 @@ namespace BRABEDOR
 
             if (mPrevRotation != Rotation)
             {
-                mDirection.X = (float)Utility.CosRadians(Rotation);
-                mDirection.Y = (float)Utility.SinRadians(Rotation);
+                mDirection.X = Utility.CosRadians(Rotation);
+                mDirection.Y = Utility.SinRadians(Rotation);
                 mPrevRotation = Rotation;
             }
 
@@ -579,7 +579,7 @@ namespace BRABEDOR
             // The stored length excludes the hand sprite. The Y scale is chosen so the arm
             // texture, after the prop and grab scaling, draws exactly mHandLength px long.
             mHandLength = length - mHandTextureLength;
-            mHandScale.Y = mHandLength / ((float)mHandExtension.Height * ScaleFactor.Y * mGrabScaleFactor.Y);
+            mHandScale.Y = mHandLength / (mHandExtension.Height * ScaleFactor.Y * mGrabScaleFactor.Y);
         }
 
         void grabBody()
@@ -594,7 +594,7 @@ namespace BRABEDOR
                 mRagDoll.GetBody("Body"),
                 Vector2.Zero,
                 0.0f,
-                (float)Math.Abs(dist));
+                Math.Abs(dist));
             
 
             mHandClosed = true;
@@ -739,7 +739,7 @@ namespace BRABEDOR
                     TintColor, 
                     mAngle,
                     mHandCloseOrigin
-                        + Vector2.UnitY * (float)mHandExtension.Height * mHandScale,
+                        + Vector2.UnitY * mHandExtension.Height * mHandScale,
                     mGrabScaleFactor, 
                     SpriteEffects.None, 
                     mDepth - 0.0002f);
@@ -753,7 +753,7 @@ namespace BRABEDOR
                     TintColor,
                     mAngle,
                     mHandOpenOrigin
-                        + Vector2.UnitY * (float)mHandExtension.Height * mHandScale,
+                        + Vector2.UnitY * mHandExtension.Height * mHandScale,
                     mGrabScaleFactor,
                     SpriteEffects.None,
                     mDepth - 0.0002f);
