@@ -238,8 +238,8 @@ namespace BRABEDOR
                 // The block's rotated normal, weighted twice as strongly as the pull toward the
                 // block centre before renormalizing.
                 Vector2 normalDirection = new Vector2(
-                    (float)Utility.SinRadians(-Rotation),
-                    (float)Utility.CosRadians(Rotation));
+                    Utility.SinRadians(-Rotation),
+                    Utility.CosRadians(Rotation));
 
                 normalDirection.Normalize();
                 // Each NaN check catches a zero-length vector, leaving zero, which can end in zero
