@@ -13,7 +13,7 @@ namespace BRABEDOR
         const string mTextureName = "./texture/props/brick_hard_straight";
 
         public BrickStraightHard(Vector2 position, Vector2 scaleFactor, float rotation)
-            : base(EntityType.BRICK_HARD_STRAIGHT, scaleFactor, "./texture/props/brick_hard_straight")
+            : base(EntityType.BRICK_HARD_STRAIGHT, scaleFactor, mTextureName)
         {
             SetupPhysics(PhysicsHelper.PhysicsType.RECTANGLE, PhysicsHelper.CollideType.STATIC, 1f, 1f);
 
