@@ -635,7 +635,7 @@ namespace BRABEDOR
         }
 
         /// <summary>
-        /// Replaces the whole ability set. DASH_FIX by itself also creates a dash with its fix
+        /// Replaces the whole ability set. DASH_UP by itself also creates a dash with its dash-up
         /// option on. The LEGEND rank makes dash unlimited.
         /// </summary>
         public void SetAbility(int flags)
