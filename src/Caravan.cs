@@ -868,7 +868,7 @@ namespace BRABEDOR
         }
 
 
-        //================added functions=======
+        //================achievement badge positions=======
         public Vector2 GetAchievement1Pos()
         {
             // Adds one eighth of the badge's half-size to its centre, which points slightly right
