@@ -4,7 +4,6 @@ namespace BRABEDOR
     using BRABEDOR.Screens;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Graphics;
-    using System.Runtime.CompilerServices;
 
     /// <summary>
     /// Single shared backdrop. Call LoadGraphicContent before Draw: until then the screen manager
