@@ -182,18 +182,18 @@ namespace BRABEDOR
                 Ragdoll ragdoll = ((BodyTag)geometry2.Tag).mRagDoll;
                 // The ragdoll's velocity is reflected about the contact normal, so it bounces away
                 // from the flame.
-                Vector2 colouli = Vector2.Reflect(ragdoll.GetBody("Body").LinearVelocity, contactList[0].Normal);
-                colouli.Normalize();
+                Vector2 bounceDirection = Vector2.Reflect(ragdoll.GetBody("Body").LinearVelocity, contactList[0].Normal);
+                bounceDirection.Normalize();
 
                 // A zero velocity normalises to NaN. A fixed diagonal is used instead so the
                 // knockback still happens.
-                if (float.IsNaN(colouli.X))
-                    colouli = Vector2.One;
+                if (float.IsNaN(bounceDirection.X))
+                    bounceDirection = Vector2.One;
 
                 // Forces are cleared first so the 5000 velocity replaces the current motion
                 // instead of adding to it.
                 ragdoll.ClearForce();
-                ragdoll.ApplyLinearVelocity(colouli * 5000.0f);
+                ragdoll.ApplyLinearVelocity(bounceDirection * 5000.0f);
                 // Each touch knocks the ragdoll back, but only the first contact until mHit is
                 // cleared reports a hit.
                 if (!mHit)
