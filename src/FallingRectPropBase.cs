@@ -117,7 +117,7 @@ namespace BRABEDOR
         Ragdoll ragdoll = ((BodyTag)geometry2.Tag).mRagDoll;
 
         // Drop the prop when the ragdoll hits it fast enough
-        if (ragdoll.GetRootBody().LinearVelocity.Length() > mFallDistance && !Hit && mBody.IsStatic)
+        if (ragdoll.GetRootBody().LinearVelocity.Length() > mMinImpactVelocity && !Hit && mBody.IsStatic)
         {
           mBody.IsStatic = false;
           mDropFlag = true;
