@@ -471,7 +471,7 @@ namespace BRABEDOR
             get
             {
                 bool status = false;
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < NUM_GAMEPADS; i++)
                 {
                     if (CurrentGamePadState[i].IsConnected == true)
                     {
@@ -491,7 +491,7 @@ namespace BRABEDOR
         {
             get {
                 bool status = false;
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < NUM_GAMEPADS; i++)
                 {
                     if (CurrentGamePadState[i].IsConnected == true)
                     {
@@ -510,7 +510,7 @@ namespace BRABEDOR
         {
             get {
                 bool status = false;
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < NUM_GAMEPADS; i++)
                 {
                     if (CurrentGamePadState[i].IsConnected == true)
                     {
@@ -529,7 +529,7 @@ namespace BRABEDOR
         {
             get {
                 bool status = false;
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < NUM_GAMEPADS; i++)
                 {
                     if (CurrentGamePadState[i].IsConnected == true)
                     {
@@ -551,7 +551,7 @@ namespace BRABEDOR
             get {
 
                 bool status = false;
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < NUM_GAMEPADS; i++)
                 {
                     if (CurrentGamePadState[i].IsConnected == true)
                     {
@@ -579,7 +579,7 @@ namespace BRABEDOR
             {
                 Vector2 pos = Vector2.Zero;
 
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < NUM_GAMEPADS; i++)
                 {
                     // At least one of the gamepads must be active.
                     // K: user attached
@@ -608,7 +608,7 @@ namespace BRABEDOR
             {
                 Vector2 pos = Vector2.Zero;
 
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < NUM_GAMEPADS; i++)
                 {
                     // At least one of the gamepads must be active.
                     // K: user attached
