@@ -87,7 +87,7 @@ namespace BRABEDOR
             }
         }
 
-        private const float mFadeSpeed = 0.8f;
+        private const float mBottomTextScale = 0.8f;
         private const float mMoveSpeed = 1.0f;
         private bool mInit = false;
         private static NotificationSystem mInstance = null;
@@ -226,14 +226,13 @@ namespace BRABEDOR
                     SpriteEffects.None,
                     0);
 
-                // mFadeSpeed is used here as the text scale, drawing the bottom line at 0.8 size.
                 spriteBatch.DrawString(mFont,
                     mNotification[i].mBottomString,
                     mNotification[i].mPosition + mBottomTextOffset,
                     Color.Black,
                     0.0f,
                     Vector2.Zero,
-                    mFadeSpeed,
+                    mBottomTextScale,
                     SpriteEffects.None,
                     0);
             }
