@@ -71,7 +71,7 @@ namespace BRABEDOR
                     // Elapsed time 0..500 ms, for example duration 3800 gives 200 ms into the ease
                     // from mStart to the slot.
                     mPosition = Framework.MotionTweener.EaseOutBack(
-                        -(mDuration - 4000.0f), mStart, mEndPos, 500);
+                        -(mDuration - mTargetTime), mStart, mEndPos, 500);
                 }
                 else if (mDuration >= 500)
                 {
