@@ -112,7 +112,7 @@ namespace BRABEDOR
                     this.Type, 
                     ((BodyTag)geometry2.Tag).mCharacter, 
                     mScore, 
-                    ((List<Contact>)contactList)[0].Position,
+                    contactList[0].Position,
                     ((BodyTag)geometry2.Tag).mRagDoll.GetRootBody().LinearVelocity.Length());
             }
         }
