@@ -32,7 +32,7 @@ namespace BRABEDOR.Gameplay
 		private int				mLevel;
 		private float			mTargetTime				= 0.0f;
 		private float			mTimeElapsed			= 0.0f;
-		private uint			mLives					= 3;
+		private uint			mLives					= mDefaultLives;
 		private uint			mLivesLost				= 0;
 		private uint			mCollectableCount		= 0;
 		private uint			mCollected				= 0;
