@@ -713,7 +713,7 @@ namespace BRABEDOR.Gameplay
 				// Booing needs both conditions: 20 s or less remaining, and fewer than half of the
 				// balloons popped. For example, with 10 balloons, 4 popped boos and 5 popped does
 				// not.
-				if (this.mTimeElapsed >= this.mTargetTime - 20000 && (float) this.mCollected < this.mCollectableCount * 0.5f)
+				if (this.mTimeElapsed >= this.mTargetTime - 20000 && this.mCollected < this.mCollectableCount * 0.5f)
 				{
 					if (this.mBooCue == 0)
 					{
@@ -937,7 +937,7 @@ namespace BRABEDOR.Gameplay
 		{
 			// The ability for the level is granted to the character even on a loss. It is only
 			// written to ProgressTracker when the level was completed.
-			int gainedAbilities = (int) ProgressTracker.Instance.Abilities;
+			int gainedAbilities = ProgressTracker.Instance.Abilities;
 			EntitiesManager.CharacterList[0].SetAbility(gainedAbilities);
 			
 			if (this.mCustomLevel == false)
@@ -1368,7 +1368,7 @@ namespace BRABEDOR.Gameplay
 				// This is the chance of the crowd groaning, and it scales with the lives left
 				// before the loss. For example, 3 lives gives 1.0 so it always plays, 2 lives
 				// gives 0.67, and above 3 lives the chance exceeds 1 so it always plays.
-				float chance = (float) this.mLives / 3.0f;
+				float chance = this.mLives / 3.0f;
 				float randomFloat = Utility.RandomNormalised();
 				if (randomFloat < chance)
 				{
