@@ -843,14 +843,11 @@ namespace BRABEDOR.Gameplay
 			this.mActiveElectricHazardCount = 0;
 			this.mAvgFireHazardPosition = Vector2.Zero;
 			this.mActiveFireHazardCount = 0;
-			// The loop variable y runs over the X component and x runs over the Y component of the
-			// drawn tile range. The grid indexer is used in that same [y, x] order, so the two
-			// must be kept swapped together.
-			for (int y = (int) SpatialGrid.Instance.DrawnLowerTile.X; y <= (int) SpatialGrid.Instance.DrawnUpperTile.X; y++)
+			for (int tileX = (int) SpatialGrid.Instance.DrawnLowerTile.X; tileX <= (int) SpatialGrid.Instance.DrawnUpperTile.X; tileX++)
 			{
-				for (int x = (int) SpatialGrid.Instance.DrawnLowerTile.Y; x <= (int) SpatialGrid.Instance.DrawnUpperTile.Y; x++)
+				for (int tileY = (int) SpatialGrid.Instance.DrawnLowerTile.Y; tileY <= (int) SpatialGrid.Instance.DrawnUpperTile.Y; tileY++)
 				{
-					foreach (Entity propData in SpatialGrid.Instance.GetSpatialGrid[y, x, (int) DrawType.HAZARD])
+					foreach (Entity propData in SpatialGrid.Instance.GetSpatialGrid[tileX, tileY, (int) DrawType.HAZARD])
 					{
 						if (propData.IsDrawn == true)
 						{
