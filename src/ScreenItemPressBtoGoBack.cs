@@ -11,11 +11,11 @@ namespace BRABEDOR
     public class ScreenItemPressBtoGoBack
     {
         SpriteFont mFont;
-        Texture2D mATexture;
+        Texture2D mBTexture;
         Vector2 mPosition;
-        Vector2 mAPosition;
+        Vector2 mBPosition;
         Vector2 mTextMidPoint;
-        Vector2 mAMidPoint;
+        Vector2 mBMidPoint;
         float mAlpha;
         /// <summary>
         /// Units per millisecond, negative so the pulse first dims from full brightness.
@@ -41,13 +41,13 @@ namespace BRABEDOR
         public void Init(ScreenManager screenmanager, Vector2 Position)
         {
             mFont = screenmanager.Content.Load<SpriteFont>("./font/bell");
-            mATexture = screenmanager.Content.Load<Texture2D>("./texture/buttons/B-button");
+            mBTexture = screenmanager.Content.Load<Texture2D>("./texture/buttons/B-button");
             mTextMidPoint = mFont.MeasureString(mText) * 0.5f;
-            mAMidPoint = new Vector2(mATexture.Width, mATexture.Height) * 0.5f;
+            mBMidPoint = new Vector2(mBTexture.Width, mBTexture.Height) * 0.5f;
             mPosition = Position;
             mAlpha = 255;
             // Relative to the text centre, placing the button in the gap between "Press" and "to".
-            mAPosition = new Vector2(-45, 0);
+            mBPosition = new Vector2(-45, 0);
         }
 
         public void Update(float dtMilli)
@@ -73,8 +73,8 @@ namespace BRABEDOR
             screenmanager.SpriteBatch.DrawString(mFont, mText, mPosition, Utility.WhiteAlpha((byte)(mAlpha*Alpha)),
                                                  0f, mTextMidPoint, 1.0f, SpriteEffects.None, 0);
 
-            screenmanager.SpriteBatch.Draw(mATexture, mPosition + mAPosition, null, Utility.WhiteAlpha((byte)(mAlpha*Alpha)), 0f,
-                                           mAMidPoint, 0.35f, SpriteEffects.None, 0);
+            screenmanager.SpriteBatch.Draw(mBTexture, mPosition + mBPosition, null, Utility.WhiteAlpha((byte)(mAlpha*Alpha)), 0f,
+                                           mBMidPoint, 0.35f, SpriteEffects.None, 0);
         }
     }
 }
