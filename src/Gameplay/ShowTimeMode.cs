@@ -32,7 +32,7 @@ namespace BRABEDOR.Gameplay
 		private int				mLevel;
 		private float			mTargetTime				= 0.0f;
 		private float			mTimeElapsed			= 0.0f;
-		private uint			mLives					= 3;
+		private uint			mLives					= mDefaultLives;
 		private uint			mLivesLost				= 0;
 		private uint			mCollectableCount		= 0;
 		private uint			mCollected				= 0;
@@ -713,7 +713,7 @@ namespace BRABEDOR.Gameplay
 				// Booing needs both conditions: 20 s or less remaining, and fewer than half of the
 				// balloons popped. For example, with 10 balloons, 4 popped boos and 5 popped does
 				// not.
-				if (this.mTimeElapsed >= this.mTargetTime - 20000 && (float) this.mCollected < this.mCollectableCount * 0.5f)
+				if (this.mTimeElapsed >= this.mTargetTime - 20000 && this.mCollected < this.mCollectableCount * 0.5f)
 				{
 					if (this.mBooCue == 0)
 					{
@@ -843,14 +843,11 @@ namespace BRABEDOR.Gameplay
 			this.mActiveElectricHazardCount = 0;
 			this.mAvgFireHazardPosition = Vector2.Zero;
 			this.mActiveFireHazardCount = 0;
-			// The loop variable y runs over the X component and x runs over the Y component of the
-			// drawn tile range. The grid indexer is used in that same [y, x] order, so the two
-			// must be kept swapped together.
-			for (int y = (int) SpatialGrid.Instance.DrawnLowerTile.X; y <= (int) SpatialGrid.Instance.DrawnUpperTile.X; y++)
+			for (int tileX = (int) SpatialGrid.Instance.DrawnLowerTile.X; tileX <= (int) SpatialGrid.Instance.DrawnUpperTile.X; tileX++)
 			{
-				for (int x = (int) SpatialGrid.Instance.DrawnLowerTile.Y; x <= (int) SpatialGrid.Instance.DrawnUpperTile.Y; x++)
+				for (int tileY = (int) SpatialGrid.Instance.DrawnLowerTile.Y; tileY <= (int) SpatialGrid.Instance.DrawnUpperTile.Y; tileY++)
 				{
-					foreach (Entity propData in SpatialGrid.Instance.GetSpatialGrid[y, x, (int) DrawType.HAZARD])
+					foreach (Entity propData in SpatialGrid.Instance.GetSpatialGrid[tileX, tileY, (int) DrawType.HAZARD])
 					{
 						if (propData.IsDrawn == true)
 						{
@@ -937,7 +934,7 @@ namespace BRABEDOR.Gameplay
 		{
 			// The ability for the level is granted to the character even on a loss. It is only
 			// written to ProgressTracker when the level was completed.
-			int gainedAbilities = (int) ProgressTracker.Instance.Abilities;
+			int gainedAbilities = ProgressTracker.Instance.Abilities;
 			EntitiesManager.CharacterList[0].SetAbility(gainedAbilities);
 			
 			if (this.mCustomLevel == false)
@@ -1368,7 +1365,7 @@ namespace BRABEDOR.Gameplay
 				// This is the chance of the crowd groaning, and it scales with the lives left
 				// before the loss. For example, 3 lives gives 1.0 so it always plays, 2 lives
 				// gives 0.67, and above 3 lives the chance exceeds 1 so it always plays.
-				float chance = (float) this.mLives / 3.0f;
+				float chance = this.mLives / 3.0f;
 				float randomFloat = Utility.RandomNormalised();
 				if (randomFloat < chance)
 				{
