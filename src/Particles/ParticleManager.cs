@@ -57,11 +57,10 @@ namespace BRABEDOR.Particles {
 
                 // Covers type values 0 to 10; a type value of 11 or more has no slot, and spawning
                 // it would index past the end of mAllParticleSystemList.
-                for (int i = 0; i < 11; i++) {
+                for (int i = 0; i < (int)ParticleType.COUNT; i++) {
                     ParticleSystem ps = null;
-                    int index = (int)i;
 
-                    switch ((ParticleType)index) {
+                    switch ((ParticleType)i) {
                         case ParticleType.CONFETTI_GREEN:
                             ps = new ParticleSystem_ConfettiGreen();
                             ParticleSystemList.Add(ps);
