@@ -14,7 +14,7 @@ namespace BRABEDOR.Particles {
         /// The update step in seconds, derived from mParticleUpdateStep milliseconds: 10 * 0.001 =
         /// 0.01 s.
         /// </summary>
-        public const float mUpdateSeconds = 10*0.001f;
+        public const float mUpdateSeconds = mParticleUpdateStep*0.001f;
         public const float mGravity = 100.0f;
         public const float mGravityTS = 1.0f;
 
