@@ -65,7 +65,7 @@ namespace BRABEDOR.Particles
                 // sways, under 3000 is re-rolled.
                 if (p.mLife < 300)
                 {
-                    p.setWhiteAlpha((float)(p.mLife) / (float)(300));
+                    p.setWhiteAlpha((float)p.mLife / 300);
                 }
                 else if (p.mLife < 2000)
                 {
