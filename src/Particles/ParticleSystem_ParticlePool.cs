@@ -41,8 +41,7 @@ namespace BRABEDOR.Particles
             // 5000 particles are allocated up front.
             for (uint i = 0; i < PoolCount; i++)
             {
-                Particle tmpP = new Particle();
-                mPool.AddLast(tmpP);
+                mPool.AddLast(new Particle());
             }
             mFreeCount = PoolCount;
         }

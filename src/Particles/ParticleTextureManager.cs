@@ -110,8 +110,7 @@ namespace BRABEDOR.Particles
             {
                 throw new Exception("this texture is not loaded in order of enum");
             }
-            Texture2D tmp = mContent.Load<Texture2D>(location);
-            mTextureList.Add(new ParticleTextureHolder(tmp, rect));
+            mTextureList.Add(new ParticleTextureHolder(mContent.Load<Texture2D>(location), rect));
         }
 
         public static ParticleTextureHolder getTextureHolder(ParticleTextureManager.TexIndices i)
