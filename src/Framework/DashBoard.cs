@@ -117,8 +117,7 @@ namespace BRABEDOR.Framework
                     asciiBytes, 0, asciiBytes.Length)];
                 ascii.GetChars(asciiBytes, 0, asciiBytes.Length,
                     asciiChars, 0);
-                string language = new string(asciiChars);
-                return language;
+                return new string(asciiChars);
             }
         }
         
