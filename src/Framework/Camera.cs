@@ -236,7 +236,7 @@ namespace BRABEDOR.Framework
         mRotation = 0.0f;
         // Lowest zoom at which the map fills the viewport width. For example, an 800 wide viewport
         // on a 2000 wide map gives 0.4.
-        ScaleLowerLimit  = (float)ScreenManager.Instance.GraphicsDevice.Viewport.Width / (float)ThemeManager.Instance.MapWidth;
+        ScaleLowerLimit  = (float)ScreenManager.Instance.GraphicsDevice.Viewport.Width / ThemeManager.Instance.MapWidth;
         // Setting Scale after the lower limit also refreshes the clamp bounds for the new map.
         Scale = 1.0f;
 
