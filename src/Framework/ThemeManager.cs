@@ -687,23 +687,23 @@ namespace BRABEDOR.Framework
 
         private void CreateForeground()
         {
-            int startX = 1050;
+            int startY = 1050;
             int spriteOverlap = 100;
             int type;
             int prev = 0;
             int randomCap = 3;
-            float height;
+            float leftX;
 
             // The left column's x line sits 100 units left of the map edge, so the pieces overlap
             // the border instead of leaving a gap.
-            height = -spriteOverlap;
+            leftX = -spriteOverlap;
 
-            // The scan starts under the top piece, which sits at y = startX: startX plus the
+            // The scan starts under the top piece, which sits at y = startY: startY plus the
             // height of wall 4's first box, minus its lower offset. For example, with a box height
             // of 400 and a lower offset of 50 this gives 1050 + 400 - 50 = 1400. The layout needs
             // at least five foreground entries, and each needs a first bounding box; otherwise
             // GetWallData returns null or the list index throws.
-            int posY = startX + (int)this.GetWallData(4).BoundingBoxes[0].Size.Y - (int)this.GetWallData(4).LowerOffset;
+            int posY = startY + (int)this.GetWallData(4).BoundingBoxes[0].Size.Y - (int)this.GetWallData(4).LowerOffset;
             // Pieces are stacked until the column reaches 500 units below the map height, so the
             // bottom of the column never ends inside the visible area.
             while (posY < (this.MapHeight + 500))
@@ -724,7 +724,7 @@ namespace BRABEDOR.Framework
                             // starts from the column line, is shifted by XOffset, then moved right
                             // by half the box width and back by the box origin. Y is the current
                             // stack position plus half the box height, minus the origin.
-                            EntitiesManager.AddMiscEnt(new Wall0(new Vector2(height - this.GetWallData(0).XOffset + this.GetWallData(0).BoundingBoxes[0].Size.X * 0.5f - this.GetWallData(0).BoundingBoxes[0].Origin.X, posY + this.GetWallData(0).BoundingBoxes[0].Size.Y * 0.5f - this.GetWallData(0).BoundingBoxes[0].Origin.Y), 
+                            EntitiesManager.AddMiscEnt(new Wall0(new Vector2(leftX - this.GetWallData(0).XOffset + this.GetWallData(0).BoundingBoxes[0].Size.X * 0.5f - this.GetWallData(0).BoundingBoxes[0].Origin.X, posY + this.GetWallData(0).BoundingBoxes[0].Size.Y * 0.5f - this.GetWallData(0).BoundingBoxes[0].Origin.Y), 
                                 Vector2.One, 0.0f));
                             // This advances past the piece by its box height minus its lower
                             // offset. For example, with a height of 300, an upper offset of 20 and
@@ -738,7 +738,7 @@ namespace BRABEDOR.Framework
                     case 1:
                         {
                             posY -= (int)GetWallData(1).UpperOffset;
-                            EntitiesManager.AddMiscEnt(new Wall1(new Vector2(height - this.GetWallData(1).XOffset + this.GetWallData(1).BoundingBoxes[0].Size.X * 0.5f - this.GetWallData(1).BoundingBoxes[0].Origin.X, posY + this.GetWallData(1).BoundingBoxes[0].Size.Y * 0.5f - this.GetWallData(1).BoundingBoxes[0].Origin.Y), 
+                            EntitiesManager.AddMiscEnt(new Wall1(new Vector2(leftX - this.GetWallData(1).XOffset + this.GetWallData(1).BoundingBoxes[0].Size.X * 0.5f - this.GetWallData(1).BoundingBoxes[0].Origin.X, posY + this.GetWallData(1).BoundingBoxes[0].Size.Y * 0.5f - this.GetWallData(1).BoundingBoxes[0].Origin.Y), 
                                 Vector2.One, 0.0f));
                             posY += (int)this.GetWallData(1).BoundingBoxes[0].Size.Y - (int)GetWallData(1).LowerOffset;
                             prev = 1;
@@ -748,7 +748,7 @@ namespace BRABEDOR.Framework
                     case 2:
                         {
                             posY -= (int)GetWallData(2).UpperOffset;
-                            EntitiesManager.AddMiscEnt(new Wall2(new Vector2(height - this.GetWallData(2).XOffset + this.GetWallData(2).BoundingBoxes[0].Size.X * 0.5f - this.GetWallData(2).BoundingBoxes[0].Origin.X, posY + this.GetWallData(2).BoundingBoxes[0].Size.Y * 0.5f - this.GetWallData(2).BoundingBoxes[0].Origin.Y), 
+                            EntitiesManager.AddMiscEnt(new Wall2(new Vector2(leftX - this.GetWallData(2).XOffset + this.GetWallData(2).BoundingBoxes[0].Size.X * 0.5f - this.GetWallData(2).BoundingBoxes[0].Origin.X, posY + this.GetWallData(2).BoundingBoxes[0].Size.Y * 0.5f - this.GetWallData(2).BoundingBoxes[0].Origin.Y), 
                                 Vector2.One, 0.0f));
                             posY += (int)this.GetWallData(2).BoundingBoxes[0].Size.Y - (int)GetWallData(2).LowerOffset; 
                             prev = 2;
@@ -758,7 +758,7 @@ namespace BRABEDOR.Framework
                     case 3:
                         {
                             posY -= (int)GetWallData(3).UpperOffset;
-                            EntitiesManager.AddMiscEnt(new Wall3(new Vector2(height - this.GetWallData(3).XOffset + this.GetWallData(3).BoundingBoxes[0].Size.X * 0.5f - this.GetWallData(3).BoundingBoxes[0].Origin.X, posY + this.GetWallData(3).BoundingBoxes[0].Size.Y * 0.5f - this.GetWallData(3).BoundingBoxes[0].Origin.Y), 
+                            EntitiesManager.AddMiscEnt(new Wall3(new Vector2(leftX - this.GetWallData(3).XOffset + this.GetWallData(3).BoundingBoxes[0].Size.X * 0.5f - this.GetWallData(3).BoundingBoxes[0].Origin.X, posY + this.GetWallData(3).BoundingBoxes[0].Size.Y * 0.5f - this.GetWallData(3).BoundingBoxes[0].Origin.Y), 
                                 Vector2.One, 0.0f));
                             posY += (int)this.GetWallData(3).BoundingBoxes[0].Size.Y - (int)GetWallData(3).LowerOffset;
                             prev = 3;
@@ -766,15 +766,15 @@ namespace BRABEDOR.Framework
                         break;
                 }
             }           
-            // The capping piece 4 is added after the column below it, at y = startX. It is centred
+            // The capping piece 4 is added after the column below it, at y = startY. It is centred
             // by half its texture width rather than by its bounding box.
-            EntitiesManager.AddMiscEnt(new Wall4(new Vector2(height - this.GetWallData(4).XOffset + (this.GetWallTexture(4).Width >> 1), startX), Vector2.One, 0.0f));
+            EntitiesManager.AddMiscEnt(new Wall4(new Vector2(leftX - this.GetWallData(4).XOffset + (this.GetWallTexture(4).Width >> 1), startY), Vector2.One, 0.0f));
             
             // Opposite Side
-            float rHeight = this.mMapWidth + spriteOverlap;
+            float rightX = this.mMapWidth + spriteOverlap;
             // The y scan restarts from the same point as the left side. prev is not reset, so the
             // first right piece differs from the last left piece.
-            posY = startX + (int)this.GetWallData(4).BoundingBoxes[0].Size.Y - (int)GetWallData(4).LowerOffset;
+            posY = startY + (int)this.GetWallData(4).BoundingBoxes[0].Size.Y - (int)GetWallData(4).LowerOffset;
             while (posY < (this.MapHeight + 500))
             {
                 type = 0;
@@ -790,7 +790,7 @@ namespace BRABEDOR.Framework
                             // The mirrored pieces take their x origin from the flipped boxes, so
                             // every wall type needs at least one flip bounding box as well as a
                             // normal one.
-                            EntitiesManager.AddMiscEnt(new Wall0(new Vector2(rHeight + GetWallData(0).XOffset - this.GetWallData(0).BoundingBoxes[0].Size.X * 0.5f - this.GetWallData(0).FlipBoundingBoxes[0].Origin.X, posY + this.GetWallData(0).BoundingBoxes[0].Size.Y * 0.5f - this.GetWallData(0).BoundingBoxes[0].Origin.Y), 
+                            EntitiesManager.AddMiscEnt(new Wall0(new Vector2(rightX + GetWallData(0).XOffset - this.GetWallData(0).BoundingBoxes[0].Size.X * 0.5f - this.GetWallData(0).FlipBoundingBoxes[0].Origin.X, posY + this.GetWallData(0).BoundingBoxes[0].Size.Y * 0.5f - this.GetWallData(0).BoundingBoxes[0].Origin.Y), 
                                 Vector2.One, 0.0f));
                             posY += (int)this.GetWallData(0).BoundingBoxes[0].Size.Y - (int)GetWallData(0).LowerOffset;
                             prev = 0;
@@ -800,7 +800,7 @@ namespace BRABEDOR.Framework
                     case 1:
                         {
                             posY -= (int)GetWallData(1).UpperOffset;
-                            EntitiesManager.AddMiscEnt(new Wall1(new Vector2(rHeight + GetWallData(1).XOffset - this.GetWallData(1).BoundingBoxes[0].Size.X * 0.5f - this.GetWallData(1).FlipBoundingBoxes[0].Origin.X, posY + this.GetWallData(1).BoundingBoxes[0].Size.Y * 0.5f - this.GetWallData(1).BoundingBoxes[0].Origin.Y), 
+                            EntitiesManager.AddMiscEnt(new Wall1(new Vector2(rightX + GetWallData(1).XOffset - this.GetWallData(1).BoundingBoxes[0].Size.X * 0.5f - this.GetWallData(1).FlipBoundingBoxes[0].Origin.X, posY + this.GetWallData(1).BoundingBoxes[0].Size.Y * 0.5f - this.GetWallData(1).BoundingBoxes[0].Origin.Y), 
                                 Vector2.One, 0.0f));
                             posY += (int)this.GetWallData(1).BoundingBoxes[0].Size.Y - (int)GetWallData(1).LowerOffset;
                             prev = 1;
@@ -810,7 +810,7 @@ namespace BRABEDOR.Framework
                     case 2:
                         {
                             posY -= (int)GetWallData(2).UpperOffset;
-                            EntitiesManager.AddMiscEnt(new Wall2(new Vector2(rHeight + GetWallData(2).XOffset - this.GetWallData(2).BoundingBoxes[0].Size.X * 0.5f - this.GetWallData(2).FlipBoundingBoxes[0].Origin.X, posY + this.GetWallData(2).BoundingBoxes[0].Size.Y * 0.5f - this.GetWallData(2).BoundingBoxes[0].Origin.Y), 
+                            EntitiesManager.AddMiscEnt(new Wall2(new Vector2(rightX + GetWallData(2).XOffset - this.GetWallData(2).BoundingBoxes[0].Size.X * 0.5f - this.GetWallData(2).FlipBoundingBoxes[0].Origin.X, posY + this.GetWallData(2).BoundingBoxes[0].Size.Y * 0.5f - this.GetWallData(2).BoundingBoxes[0].Origin.Y), 
                                 Vector2.One, 0.0f));
                             posY += (int)this.GetWallData(2).BoundingBoxes[0].Size.Y - (int)GetWallData(2).LowerOffset;
                             prev = 2;
@@ -820,7 +820,7 @@ namespace BRABEDOR.Framework
                     case 3:
                         {
                             posY -= (int)GetWallData(3).UpperOffset;
-                            EntitiesManager.AddMiscEnt(new Wall3(new Vector2(rHeight + GetWallData(3).XOffset - this.GetWallData(3).BoundingBoxes[0].Size.X * 0.5f - this.GetWallData(3).FlipBoundingBoxes[0].Origin.X, posY + this.GetWallData(3).BoundingBoxes[0].Size.Y * 0.5f - this.GetWallData(3).BoundingBoxes[0].Origin.Y), 
+                            EntitiesManager.AddMiscEnt(new Wall3(new Vector2(rightX + GetWallData(3).XOffset - this.GetWallData(3).BoundingBoxes[0].Size.X * 0.5f - this.GetWallData(3).FlipBoundingBoxes[0].Origin.X, posY + this.GetWallData(3).BoundingBoxes[0].Size.Y * 0.5f - this.GetWallData(3).BoundingBoxes[0].Origin.Y), 
                                 Vector2.One, 0.0f));
                             posY += (int)this.GetWallData(3).BoundingBoxes[0].Size.Y - (int)GetWallData(3).LowerOffset;
                             prev = 3;
@@ -830,7 +830,7 @@ namespace BRABEDOR.Framework
             }
             // This is the mirrored cap for the right column, shifted left by half its texture
             // width.
-            EntitiesManager.AddMiscEnt(new Wall4(new Vector2(rHeight + GetWallData(4).XOffset - (this.GetWallTexture(4).Width >> 1), startX), Vector2.One, 0.0f));
+            EntitiesManager.AddMiscEnt(new Wall4(new Vector2(rightX + GetWallData(4).XOffset - (this.GetWallTexture(4).Width >> 1), startY), Vector2.One, 0.0f));
             
             // Additional Walls
             EntitiesManager.AddMiscEnt(new WallInvis(new Vector2(10, 500), new Vector2(10, 250), 0.0f));
