@@ -323,21 +323,21 @@ namespace BRABEDOR.Framework
 
             // Draw stadium        
             int numRows = 3;
-            // Stadium tiles spread outward from the horizontal centre of the map. This uses half
-            // the map width, not the screen width.
-            float screenWidth = this.MapWidth >> 1;
+            // Stadium tiles spread outward from the horizontal centre of the map, at half the map
+            // width.
+            float mapCentreX = this.MapWidth >> 1;
             // The step is narrower than the texture by 30 and shorter by 220, so neighbouring
             // tiles and rows overlap instead of leaving seams.
             sizeX = this.mCurrentThemeSet.mStadium.Width - 30;
             sizeY = this.mCurrentThemeSet.mStadium.Height - 220;
-            numX = (int)(screenWidth / sizeX) + 1;
+            numX = (int)(mapCentreX / sizeX) + 1;
 
             // Draw right
             for (int i = 0; i <= numX; i++)
             {
                 for(int j = numRows; j > 0; j--)
                 {
-                    drawPos.X = screenWidth + (i * sizeX);
+                    drawPos.X = mapCentreX + (i * sizeX);
                     // Three rows are stacked upward from 110 units above the map bottom. The
                     // origin is the top-middle of the texture, so drawPos.X is the tile's centre.
                     drawPos.Y = (this.MapHeight - 110) - (j * sizeY);
@@ -350,7 +350,7 @@ namespace BRABEDOR.Framework
             {
                 for (int j = numRows; j > 0; j--)
                 {
-                    drawPos.X = screenWidth + (i * sizeX);
+                    drawPos.X = mapCentreX + (i * sizeX);
                     drawPos.Y = (this.MapHeight - 110) - (j * sizeY);
                     spriteBatch.Draw(this.mCurrentThemeSet.mStadium, drawPos, null, Color.White, 0.0f, this.mCurrentThemeSet.mStadiumOrigin, Vector2.One, SpriteEffects.None, 0);
                 }
