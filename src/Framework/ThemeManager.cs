@@ -265,17 +265,17 @@ namespace BRABEDOR.Framework
             float sizeY = this.mCurrentThemeSet.mBackground.Height;
             // This is the world position of the view's top-left corner: the camera centre minus
             // half the viewport, undone by the zoom.
-            Vector2 camPos1 = Camera.Instance.Position - Camera.Instance.ViewportMidPoint * (1.0f / Camera.Instance.Scale);
+            Vector2 viewTopLeft = Camera.Instance.Position - Camera.Instance.ViewportMidPoint * (1.0f / Camera.Instance.Scale);
             // The int cast truncates toward zero. For negative positions it must be stepped down
             // by one to get the floor; for example, -300 / 1024 gives 0 and should start at tile
             // -1.
-            int startPosX = (int)(camPos1.X / sizeX);
-            int startPosY = (int)(camPos1.Y / sizeY);
-            if (camPos1.X < 0)
+            int startPosX = (int)(viewTopLeft.X / sizeX);
+            int startPosY = (int)(viewTopLeft.Y / sizeY);
+            if (viewTopLeft.X < 0)
             {
                 startPosX--;
             }
-            if (camPos1.Y < 0)
+            if (viewTopLeft.Y < 0)
             {
                 startPosY--;
             }
