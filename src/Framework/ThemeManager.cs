@@ -393,7 +393,7 @@ namespace BRABEDOR.Framework
                 }
             }
 
-            int size = 0;
+            int wallIndex = 0;
             int normalIndex = 0, flippedIndex = 0;
             foreach (XmlNode subnode in node.ChildNodes)
             {
@@ -413,43 +413,43 @@ namespace BRABEDOR.Framework
                         
                     case "foreground":
                         {
-                            // size is the index of the entry just added. The bounding box pass
+                            // wallIndex is the index of the entry just added. The bounding box pass
                             // below relies on it still pointing at this foreground.
                             themeSet.mWallData.Add(new WallData());
-                            size = themeSet.mWallData.Count - 1;
+                            wallIndex = themeSet.mWallData.Count - 1;
                                     
                             // initialse BB index
                             normalIndex = 0;  
                             flippedIndex = 0;
 
                             // initialise collections
-                            themeSet.mWallData[size].BoundingBoxes = new List<WallBB>();
-                            themeSet.mWallData[size].FlipBoundingBoxes = new List<WallBB>();
+                            themeSet.mWallData[wallIndex].BoundingBoxes = new List<WallBB>();
+                            themeSet.mWallData[wallIndex].FlipBoundingBoxes = new List<WallBB>();
 
                             foreach (XmlAttribute attribute in subnode.Attributes)
                             {                            
                                 if (attribute.Name == "texture")
                                 {
-                                    themeSet.mWallData[size].Texture = mContentManager.Load<Texture2D>(attribute.Value);
-                                    themeSet.mWallData[size].File = attribute.Value;
+                                    themeSet.mWallData[wallIndex].Texture = mContentManager.Load<Texture2D>(attribute.Value);
+                                    themeSet.mWallData[wallIndex].File = attribute.Value;
                                 }
                                 else if (attribute.Name == "flip")
                                 {
                                     // Convert.ToBoolean accepts only "true" or "false" in any
                                     // case; any other text throws a FormatException.
-                                    themeSet.mWallData[size].Flip = Convert.ToBoolean(attribute.Value);
+                                    themeSet.mWallData[wallIndex].Flip = Convert.ToBoolean(attribute.Value);
                                 }
                                 else if (attribute.Name == "upperOffset")
                                 {
-                                    themeSet.mWallData[size].UpperOffset = Utility.StringToFloat(attribute.Value);
+                                    themeSet.mWallData[wallIndex].UpperOffset = Utility.StringToFloat(attribute.Value);
                                 }
                                 else if (attribute.Name == "lowerOffset")
                                 {
-                                    themeSet.mWallData[size].LowerOffset = Utility.StringToFloat(attribute.Value);
+                                    themeSet.mWallData[wallIndex].LowerOffset = Utility.StringToFloat(attribute.Value);
                                 }
                                 else if (attribute.Name == "xOffset")
                                 {
-                                    themeSet.mWallData[size].XOffset = Utility.StringToFloat(attribute.Value);
+                                    themeSet.mWallData[wallIndex].XOffset = Utility.StringToFloat(attribute.Value);
                                 }
                             }
                         }
@@ -564,22 +564,22 @@ namespace BRABEDOR.Framework
                                 XmlNode normalNode = normalChild;
                                 if (normalNode.Name == "boundingbox")
                                 {
-                                    themeSet.mWallData[size].BoundingBoxes.Add(new WallBB());
-                                    normalIndex = themeSet.mWallData[size].BoundingBoxes.Count - 1;
+                                    themeSet.mWallData[wallIndex].BoundingBoxes.Add(new WallBB());
+                                    normalIndex = themeSet.mWallData[wallIndex].BoundingBoxes.Count - 1;
                                     foreach (XmlAttribute normalAttribute in normalNode.Attributes)
                                     {
                                         switch (normalAttribute.Name)
                                         {                                            
                                             case "sphere":
-                                                themeSet.mWallData[size].BoundingBoxes[normalIndex].Sphere = Convert.ToBoolean(normalAttribute.Value);
+                                                themeSet.mWallData[wallIndex].BoundingBoxes[normalIndex].Sphere = Convert.ToBoolean(normalAttribute.Value);
                                                 break;
 
                                             case "size":                                                
-                                                themeSet.mWallData[size].BoundingBoxes[normalIndex].Size = Utility.StringToVec2(normalAttribute.Value);
+                                                themeSet.mWallData[wallIndex].BoundingBoxes[normalIndex].Size = Utility.StringToVec2(normalAttribute.Value);
                                                 break;
 
                                             case "origin":
-                                                themeSet.mWallData[size].BoundingBoxes[normalIndex].Origin = Utility.StringToVec2(normalAttribute.Value);
+                                                themeSet.mWallData[wallIndex].BoundingBoxes[normalIndex].Origin = Utility.StringToVec2(normalAttribute.Value);
                                                 break;
                                         }
                                     }
@@ -593,22 +593,22 @@ namespace BRABEDOR.Framework
                                 XmlNode flippedNode = flippedChild;
                                 if (flippedNode.Name == "boundingbox")
                                 {
-                                    themeSet.mWallData[size].FlipBoundingBoxes.Add(new WallBB());
-                                    flippedIndex = themeSet.mWallData[size].FlipBoundingBoxes.Count - 1;
+                                    themeSet.mWallData[wallIndex].FlipBoundingBoxes.Add(new WallBB());
+                                    flippedIndex = themeSet.mWallData[wallIndex].FlipBoundingBoxes.Count - 1;
                                     foreach (XmlAttribute flippedAttribute in flippedNode.Attributes)
                                     {
                                         switch (flippedAttribute.Name)
                                         {
                                             case "sphere":
-                                                themeSet.mWallData[size].FlipBoundingBoxes[flippedIndex].Sphere = Convert.ToBoolean(flippedAttribute.Value);
+                                                themeSet.mWallData[wallIndex].FlipBoundingBoxes[flippedIndex].Sphere = Convert.ToBoolean(flippedAttribute.Value);
                                                 break;
 
                                             case "size": 
-                                                themeSet.mWallData[size].FlipBoundingBoxes[flippedIndex].Size = Utility.StringToVec2(flippedAttribute.Value);
+                                                themeSet.mWallData[wallIndex].FlipBoundingBoxes[flippedIndex].Size = Utility.StringToVec2(flippedAttribute.Value);
                                                 break;
 
                                             case "origin":
-                                                themeSet.mWallData[size].FlipBoundingBoxes[flippedIndex].Origin = Utility.StringToVec2(flippedAttribute.Value);
+                                                themeSet.mWallData[wallIndex].FlipBoundingBoxes[flippedIndex].Origin = Utility.StringToVec2(flippedAttribute.Value);
                                                 break;
                                         }
                                     }
