@@ -265,17 +265,17 @@ namespace BRABEDOR.Framework
             float sizeY = this.mCurrentThemeSet.mBackground.Height;
             // This is the world position of the view's top-left corner: the camera centre minus
             // half the viewport, undone by the zoom.
-            Vector2 camPos1 = Camera.Instance.Position - Camera.Instance.ViewportMidPoint * (1.0f / Camera.Instance.Scale);
+            Vector2 viewTopLeft = Camera.Instance.Position - Camera.Instance.ViewportMidPoint * (1.0f / Camera.Instance.Scale);
             // The int cast truncates toward zero. For negative positions it must be stepped down
             // by one to get the floor; for example, -300 / 1024 gives 0 and should start at tile
             // -1.
-            int startPosX = (int)(camPos1.X / sizeX);
-            int startPosY = (int)(camPos1.Y / sizeY);
-            if (camPos1.X < 0)
+            int startPosX = (int)(viewTopLeft.X / sizeX);
+            int startPosY = (int)(viewTopLeft.Y / sizeY);
+            if (viewTopLeft.X < 0)
             {
                 startPosX--;
             }
-            if (camPos1.Y < 0)
+            if (viewTopLeft.Y < 0)
             {
                 startPosY--;
             }
@@ -323,21 +323,21 @@ namespace BRABEDOR.Framework
 
             // Draw stadium        
             int numRows = 3;
-            // Stadium tiles spread outward from the horizontal centre of the map. This uses half
-            // the map width, not the screen width.
-            float screenWidth = this.MapWidth >> 1;
+            // Stadium tiles spread outward from the horizontal centre of the map, at half the map
+            // width.
+            float mapCentreX = this.MapWidth >> 1;
             // The step is narrower than the texture by 30 and shorter by 220, so neighbouring
             // tiles and rows overlap instead of leaving seams.
             sizeX = this.mCurrentThemeSet.mStadium.Width - 30;
             sizeY = this.mCurrentThemeSet.mStadium.Height - 220;
-            numX = (int)(screenWidth / sizeX) + 1;
+            numX = (int)(mapCentreX / sizeX) + 1;
 
             // Draw right
             for (int i = 0; i <= numX; i++)
             {
                 for(int j = numRows; j > 0; j--)
                 {
-                    drawPos.X = screenWidth + (i * sizeX);
+                    drawPos.X = mapCentreX + (i * sizeX);
                     // Three rows are stacked upward from 110 units above the map bottom. The
                     // origin is the top-middle of the texture, so drawPos.X is the tile's centre.
                     drawPos.Y = (this.MapHeight - 110) - (j * sizeY);
@@ -350,7 +350,7 @@ namespace BRABEDOR.Framework
             {
                 for (int j = numRows; j > 0; j--)
                 {
-                    drawPos.X = screenWidth + (i * sizeX);
+                    drawPos.X = mapCentreX + (i * sizeX);
                     drawPos.Y = (this.MapHeight - 110) - (j * sizeY);
                     spriteBatch.Draw(this.mCurrentThemeSet.mStadium, drawPos, null, Color.White, 0.0f, this.mCurrentThemeSet.mStadiumOrigin, Vector2.One, SpriteEffects.None, 0);
                 }
@@ -393,7 +393,7 @@ namespace BRABEDOR.Framework
                 }
             }
 
-            int size = 0;
+            int wallIndex = 0;
             int normalIndex = 0, flippedIndex = 0;
             foreach (XmlNode subnode in node.ChildNodes)
             {
@@ -413,43 +413,43 @@ namespace BRABEDOR.Framework
                         
                     case "foreground":
                         {
-                            // size is the index of the entry just added. The bounding box pass
+                            // wallIndex is the index of the entry just added. The bounding box pass
                             // below relies on it still pointing at this foreground.
                             themeSet.mWallData.Add(new WallData());
-                            size = themeSet.mWallData.Count - 1;
+                            wallIndex = themeSet.mWallData.Count - 1;
                                     
                             // initialse BB index
                             normalIndex = 0;  
                             flippedIndex = 0;
 
                             // initialise collections
-                            themeSet.mWallData[size].BoundingBoxes = new List<WallBB>();
-                            themeSet.mWallData[size].FlipBoundingBoxes = new List<WallBB>();
+                            themeSet.mWallData[wallIndex].BoundingBoxes = new List<WallBB>();
+                            themeSet.mWallData[wallIndex].FlipBoundingBoxes = new List<WallBB>();
 
                             foreach (XmlAttribute attribute in subnode.Attributes)
                             {                            
                                 if (attribute.Name == "texture")
                                 {
-                                    themeSet.mWallData[size].Texture = mContentManager.Load<Texture2D>(attribute.Value);
-                                    themeSet.mWallData[size].File = attribute.Value;
+                                    themeSet.mWallData[wallIndex].Texture = mContentManager.Load<Texture2D>(attribute.Value);
+                                    themeSet.mWallData[wallIndex].File = attribute.Value;
                                 }
                                 else if (attribute.Name == "flip")
                                 {
                                     // Convert.ToBoolean accepts only "true" or "false" in any
                                     // case; any other text throws a FormatException.
-                                    themeSet.mWallData[size].Flip = Convert.ToBoolean(attribute.Value);
+                                    themeSet.mWallData[wallIndex].Flip = Convert.ToBoolean(attribute.Value);
                                 }
                                 else if (attribute.Name == "upperOffset")
                                 {
-                                    themeSet.mWallData[size].UpperOffset = Utility.StringToFloat(attribute.Value);
+                                    themeSet.mWallData[wallIndex].UpperOffset = Utility.StringToFloat(attribute.Value);
                                 }
                                 else if (attribute.Name == "lowerOffset")
                                 {
-                                    themeSet.mWallData[size].LowerOffset = Utility.StringToFloat(attribute.Value);
+                                    themeSet.mWallData[wallIndex].LowerOffset = Utility.StringToFloat(attribute.Value);
                                 }
                                 else if (attribute.Name == "xOffset")
                                 {
-                                    themeSet.mWallData[size].XOffset = Utility.StringToFloat(attribute.Value);
+                                    themeSet.mWallData[wallIndex].XOffset = Utility.StringToFloat(attribute.Value);
                                 }
                             }
                         }
@@ -564,22 +564,22 @@ namespace BRABEDOR.Framework
                                 XmlNode normalNode = normalChild;
                                 if (normalNode.Name == "boundingbox")
                                 {
-                                    themeSet.mWallData[size].BoundingBoxes.Add(new WallBB());
-                                    normalIndex = themeSet.mWallData[size].BoundingBoxes.Count - 1;
+                                    themeSet.mWallData[wallIndex].BoundingBoxes.Add(new WallBB());
+                                    normalIndex = themeSet.mWallData[wallIndex].BoundingBoxes.Count - 1;
                                     foreach (XmlAttribute normalAttribute in normalNode.Attributes)
                                     {
                                         switch (normalAttribute.Name)
                                         {                                            
                                             case "sphere":
-                                                themeSet.mWallData[size].BoundingBoxes[normalIndex].Sphere = Convert.ToBoolean(normalAttribute.Value);
+                                                themeSet.mWallData[wallIndex].BoundingBoxes[normalIndex].Sphere = Convert.ToBoolean(normalAttribute.Value);
                                                 break;
 
                                             case "size":                                                
-                                                themeSet.mWallData[size].BoundingBoxes[normalIndex].Size = Utility.StringToVec2(normalAttribute.Value);
+                                                themeSet.mWallData[wallIndex].BoundingBoxes[normalIndex].Size = Utility.StringToVec2(normalAttribute.Value);
                                                 break;
 
                                             case "origin":
-                                                themeSet.mWallData[size].BoundingBoxes[normalIndex].Origin = Utility.StringToVec2(normalAttribute.Value);
+                                                themeSet.mWallData[wallIndex].BoundingBoxes[normalIndex].Origin = Utility.StringToVec2(normalAttribute.Value);
                                                 break;
                                         }
                                     }
@@ -593,22 +593,22 @@ namespace BRABEDOR.Framework
                                 XmlNode flippedNode = flippedChild;
                                 if (flippedNode.Name == "boundingbox")
                                 {
-                                    themeSet.mWallData[size].FlipBoundingBoxes.Add(new WallBB());
-                                    flippedIndex = themeSet.mWallData[size].FlipBoundingBoxes.Count - 1;
+                                    themeSet.mWallData[wallIndex].FlipBoundingBoxes.Add(new WallBB());
+                                    flippedIndex = themeSet.mWallData[wallIndex].FlipBoundingBoxes.Count - 1;
                                     foreach (XmlAttribute flippedAttribute in flippedNode.Attributes)
                                     {
                                         switch (flippedAttribute.Name)
                                         {
                                             case "sphere":
-                                                themeSet.mWallData[size].FlipBoundingBoxes[flippedIndex].Sphere = Convert.ToBoolean(flippedAttribute.Value);
+                                                themeSet.mWallData[wallIndex].FlipBoundingBoxes[flippedIndex].Sphere = Convert.ToBoolean(flippedAttribute.Value);
                                                 break;
 
                                             case "size": 
-                                                themeSet.mWallData[size].FlipBoundingBoxes[flippedIndex].Size = Utility.StringToVec2(flippedAttribute.Value);
+                                                themeSet.mWallData[wallIndex].FlipBoundingBoxes[flippedIndex].Size = Utility.StringToVec2(flippedAttribute.Value);
                                                 break;
 
                                             case "origin":
-                                                themeSet.mWallData[size].FlipBoundingBoxes[flippedIndex].Origin = Utility.StringToVec2(flippedAttribute.Value);
+                                                themeSet.mWallData[wallIndex].FlipBoundingBoxes[flippedIndex].Origin = Utility.StringToVec2(flippedAttribute.Value);
                                                 break;
                                         }
                                     }
@@ -687,23 +687,23 @@ namespace BRABEDOR.Framework
 
         private void CreateForeground()
         {
-            int startX = 1050;
+            int startY = 1050;
             int spriteOverlap = 100;
             int type;
             int prev = 0;
             int randomCap = 3;
-            float height;
+            float leftX;
 
             // The left column's x line sits 100 units left of the map edge, so the pieces overlap
             // the border instead of leaving a gap.
-            height = -spriteOverlap;
+            leftX = -spriteOverlap;
 
-            // The scan starts under the top piece, which sits at y = startX: startX plus the
+            // The scan starts under the top piece, which sits at y = startY: startY plus the
             // height of wall 4's first box, minus its lower offset. For example, with a box height
             // of 400 and a lower offset of 50 this gives 1050 + 400 - 50 = 1400. The layout needs
             // at least five foreground entries, and each needs a first bounding box; otherwise
             // GetWallData returns null or the list index throws.
-            int posY = startX + (int)this.GetWallData(4).BoundingBoxes[0].Size.Y - (int)this.GetWallData(4).LowerOffset;
+            int posY = startY + (int)this.GetWallData(4).BoundingBoxes[0].Size.Y - (int)this.GetWallData(4).LowerOffset;
             // Pieces are stacked until the column reaches 500 units below the map height, so the
             // bottom of the column never ends inside the visible area.
             while (posY < (this.MapHeight + 500))
@@ -724,7 +724,7 @@ namespace BRABEDOR.Framework
                             // starts from the column line, is shifted by XOffset, then moved right
                             // by half the box width and back by the box origin. Y is the current
                             // stack position plus half the box height, minus the origin.
-                            EntitiesManager.AddMiscEnt(new Wall0(new Vector2(height - this.GetWallData(0).XOffset + this.GetWallData(0).BoundingBoxes[0].Size.X * 0.5f - this.GetWallData(0).BoundingBoxes[0].Origin.X, posY + this.GetWallData(0).BoundingBoxes[0].Size.Y * 0.5f - this.GetWallData(0).BoundingBoxes[0].Origin.Y), 
+                            EntitiesManager.AddMiscEnt(new Wall0(new Vector2(leftX - this.GetWallData(0).XOffset + this.GetWallData(0).BoundingBoxes[0].Size.X * 0.5f - this.GetWallData(0).BoundingBoxes[0].Origin.X, posY + this.GetWallData(0).BoundingBoxes[0].Size.Y * 0.5f - this.GetWallData(0).BoundingBoxes[0].Origin.Y), 
                                 Vector2.One, 0.0f));
                             // This advances past the piece by its box height minus its lower
                             // offset. For example, with a height of 300, an upper offset of 20 and
@@ -738,7 +738,7 @@ namespace BRABEDOR.Framework
                     case 1:
                         {
                             posY -= (int)GetWallData(1).UpperOffset;
-                            EntitiesManager.AddMiscEnt(new Wall1(new Vector2(height - this.GetWallData(1).XOffset + this.GetWallData(1).BoundingBoxes[0].Size.X * 0.5f - this.GetWallData(1).BoundingBoxes[0].Origin.X, posY + this.GetWallData(1).BoundingBoxes[0].Size.Y * 0.5f - this.GetWallData(1).BoundingBoxes[0].Origin.Y), 
+                            EntitiesManager.AddMiscEnt(new Wall1(new Vector2(leftX - this.GetWallData(1).XOffset + this.GetWallData(1).BoundingBoxes[0].Size.X * 0.5f - this.GetWallData(1).BoundingBoxes[0].Origin.X, posY + this.GetWallData(1).BoundingBoxes[0].Size.Y * 0.5f - this.GetWallData(1).BoundingBoxes[0].Origin.Y), 
                                 Vector2.One, 0.0f));
                             posY += (int)this.GetWallData(1).BoundingBoxes[0].Size.Y - (int)GetWallData(1).LowerOffset;
                             prev = 1;
@@ -748,7 +748,7 @@ namespace BRABEDOR.Framework
                     case 2:
                         {
                             posY -= (int)GetWallData(2).UpperOffset;
-                            EntitiesManager.AddMiscEnt(new Wall2(new Vector2(height - this.GetWallData(2).XOffset + this.GetWallData(2).BoundingBoxes[0].Size.X * 0.5f - this.GetWallData(2).BoundingBoxes[0].Origin.X, posY + this.GetWallData(2).BoundingBoxes[0].Size.Y * 0.5f - this.GetWallData(2).BoundingBoxes[0].Origin.Y), 
+                            EntitiesManager.AddMiscEnt(new Wall2(new Vector2(leftX - this.GetWallData(2).XOffset + this.GetWallData(2).BoundingBoxes[0].Size.X * 0.5f - this.GetWallData(2).BoundingBoxes[0].Origin.X, posY + this.GetWallData(2).BoundingBoxes[0].Size.Y * 0.5f - this.GetWallData(2).BoundingBoxes[0].Origin.Y), 
                                 Vector2.One, 0.0f));
                             posY += (int)this.GetWallData(2).BoundingBoxes[0].Size.Y - (int)GetWallData(2).LowerOffset; 
                             prev = 2;
@@ -758,7 +758,7 @@ namespace BRABEDOR.Framework
                     case 3:
                         {
                             posY -= (int)GetWallData(3).UpperOffset;
-                            EntitiesManager.AddMiscEnt(new Wall3(new Vector2(height - this.GetWallData(3).XOffset + this.GetWallData(3).BoundingBoxes[0].Size.X * 0.5f - this.GetWallData(3).BoundingBoxes[0].Origin.X, posY + this.GetWallData(3).BoundingBoxes[0].Size.Y * 0.5f - this.GetWallData(3).BoundingBoxes[0].Origin.Y), 
+                            EntitiesManager.AddMiscEnt(new Wall3(new Vector2(leftX - this.GetWallData(3).XOffset + this.GetWallData(3).BoundingBoxes[0].Size.X * 0.5f - this.GetWallData(3).BoundingBoxes[0].Origin.X, posY + this.GetWallData(3).BoundingBoxes[0].Size.Y * 0.5f - this.GetWallData(3).BoundingBoxes[0].Origin.Y), 
                                 Vector2.One, 0.0f));
                             posY += (int)this.GetWallData(3).BoundingBoxes[0].Size.Y - (int)GetWallData(3).LowerOffset;
                             prev = 3;
@@ -766,15 +766,15 @@ namespace BRABEDOR.Framework
                         break;
                 }
             }           
-            // The capping piece 4 is added after the column below it, at y = startX. It is centred
+            // The capping piece 4 is added after the column below it, at y = startY. It is centred
             // by half its texture width rather than by its bounding box.
-            EntitiesManager.AddMiscEnt(new Wall4(new Vector2(height - this.GetWallData(4).XOffset + (this.GetWallTexture(4).Width >> 1), startX), Vector2.One, 0.0f));
+            EntitiesManager.AddMiscEnt(new Wall4(new Vector2(leftX - this.GetWallData(4).XOffset + (this.GetWallTexture(4).Width >> 1), startY), Vector2.One, 0.0f));
             
             // Opposite Side
-            float rHeight = this.mMapWidth + spriteOverlap;
+            float rightX = this.mMapWidth + spriteOverlap;
             // The y scan restarts from the same point as the left side. prev is not reset, so the
             // first right piece differs from the last left piece.
-            posY = startX + (int)this.GetWallData(4).BoundingBoxes[0].Size.Y - (int)GetWallData(4).LowerOffset;
+            posY = startY + (int)this.GetWallData(4).BoundingBoxes[0].Size.Y - (int)GetWallData(4).LowerOffset;
             while (posY < (this.MapHeight + 500))
             {
                 type = 0;
@@ -790,7 +790,7 @@ namespace BRABEDOR.Framework
                             // The mirrored pieces take their x origin from the flipped boxes, so
                             // every wall type needs at least one flip bounding box as well as a
                             // normal one.
-                            EntitiesManager.AddMiscEnt(new Wall0(new Vector2(rHeight + GetWallData(0).XOffset - this.GetWallData(0).BoundingBoxes[0].Size.X * 0.5f - this.GetWallData(0).FlipBoundingBoxes[0].Origin.X, posY + this.GetWallData(0).BoundingBoxes[0].Size.Y * 0.5f - this.GetWallData(0).BoundingBoxes[0].Origin.Y), 
+                            EntitiesManager.AddMiscEnt(new Wall0(new Vector2(rightX + GetWallData(0).XOffset - this.GetWallData(0).BoundingBoxes[0].Size.X * 0.5f - this.GetWallData(0).FlipBoundingBoxes[0].Origin.X, posY + this.GetWallData(0).BoundingBoxes[0].Size.Y * 0.5f - this.GetWallData(0).BoundingBoxes[0].Origin.Y), 
                                 Vector2.One, 0.0f));
                             posY += (int)this.GetWallData(0).BoundingBoxes[0].Size.Y - (int)GetWallData(0).LowerOffset;
                             prev = 0;
@@ -800,7 +800,7 @@ namespace BRABEDOR.Framework
                     case 1:
                         {
                             posY -= (int)GetWallData(1).UpperOffset;
-                            EntitiesManager.AddMiscEnt(new Wall1(new Vector2(rHeight + GetWallData(1).XOffset - this.GetWallData(1).BoundingBoxes[0].Size.X * 0.5f - this.GetWallData(1).FlipBoundingBoxes[0].Origin.X, posY + this.GetWallData(1).BoundingBoxes[0].Size.Y * 0.5f - this.GetWallData(1).BoundingBoxes[0].Origin.Y), 
+                            EntitiesManager.AddMiscEnt(new Wall1(new Vector2(rightX + GetWallData(1).XOffset - this.GetWallData(1).BoundingBoxes[0].Size.X * 0.5f - this.GetWallData(1).FlipBoundingBoxes[0].Origin.X, posY + this.GetWallData(1).BoundingBoxes[0].Size.Y * 0.5f - this.GetWallData(1).BoundingBoxes[0].Origin.Y), 
                                 Vector2.One, 0.0f));
                             posY += (int)this.GetWallData(1).BoundingBoxes[0].Size.Y - (int)GetWallData(1).LowerOffset;
                             prev = 1;
@@ -810,7 +810,7 @@ namespace BRABEDOR.Framework
                     case 2:
                         {
                             posY -= (int)GetWallData(2).UpperOffset;
-                            EntitiesManager.AddMiscEnt(new Wall2(new Vector2(rHeight + GetWallData(2).XOffset - this.GetWallData(2).BoundingBoxes[0].Size.X * 0.5f - this.GetWallData(2).FlipBoundingBoxes[0].Origin.X, posY + this.GetWallData(2).BoundingBoxes[0].Size.Y * 0.5f - this.GetWallData(2).BoundingBoxes[0].Origin.Y), 
+                            EntitiesManager.AddMiscEnt(new Wall2(new Vector2(rightX + GetWallData(2).XOffset - this.GetWallData(2).BoundingBoxes[0].Size.X * 0.5f - this.GetWallData(2).FlipBoundingBoxes[0].Origin.X, posY + this.GetWallData(2).BoundingBoxes[0].Size.Y * 0.5f - this.GetWallData(2).BoundingBoxes[0].Origin.Y), 
                                 Vector2.One, 0.0f));
                             posY += (int)this.GetWallData(2).BoundingBoxes[0].Size.Y - (int)GetWallData(2).LowerOffset;
                             prev = 2;
@@ -820,7 +820,7 @@ namespace BRABEDOR.Framework
                     case 3:
                         {
                             posY -= (int)GetWallData(3).UpperOffset;
-                            EntitiesManager.AddMiscEnt(new Wall3(new Vector2(rHeight + GetWallData(3).XOffset - this.GetWallData(3).BoundingBoxes[0].Size.X * 0.5f - this.GetWallData(3).FlipBoundingBoxes[0].Origin.X, posY + this.GetWallData(3).BoundingBoxes[0].Size.Y * 0.5f - this.GetWallData(3).BoundingBoxes[0].Origin.Y), 
+                            EntitiesManager.AddMiscEnt(new Wall3(new Vector2(rightX + GetWallData(3).XOffset - this.GetWallData(3).BoundingBoxes[0].Size.X * 0.5f - this.GetWallData(3).FlipBoundingBoxes[0].Origin.X, posY + this.GetWallData(3).BoundingBoxes[0].Size.Y * 0.5f - this.GetWallData(3).BoundingBoxes[0].Origin.Y), 
                                 Vector2.One, 0.0f));
                             posY += (int)this.GetWallData(3).BoundingBoxes[0].Size.Y - (int)GetWallData(3).LowerOffset;
                             prev = 3;
@@ -830,7 +830,7 @@ namespace BRABEDOR.Framework
             }
             // This is the mirrored cap for the right column, shifted left by half its texture
             // width.
-            EntitiesManager.AddMiscEnt(new Wall4(new Vector2(rHeight + GetWallData(4).XOffset - (this.GetWallTexture(4).Width >> 1), startX), Vector2.One, 0.0f));
+            EntitiesManager.AddMiscEnt(new Wall4(new Vector2(rightX + GetWallData(4).XOffset - (this.GetWallTexture(4).Width >> 1), startY), Vector2.One, 0.0f));
             
             // Additional Walls
             EntitiesManager.AddMiscEnt(new WallInvis(new Vector2(10, 500), new Vector2(10, 250), 0.0f));

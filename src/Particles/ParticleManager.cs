@@ -14,7 +14,7 @@ namespace BRABEDOR.Particles {
         /// The update step in seconds, derived from mParticleUpdateStep milliseconds: 10 * 0.001 =
         /// 0.01 s.
         /// </summary>
-        public const float mUpdateSeconds = 10*0.001f;
+        public const float mUpdateSeconds = mParticleUpdateStep*0.001f;
         public const float mGravity = 100.0f;
         public const float mGravityTS = 1.0f;
 
@@ -57,11 +57,10 @@ namespace BRABEDOR.Particles {
 
                 // Covers type values 0 to 10; a type value of 11 or more has no slot, and spawning
                 // it would index past the end of mAllParticleSystemList.
-                for (int i = 0; i < 11; i++) {
+                for (int i = 0; i < (int)ParticleType.COUNT; i++) {
                     ParticleSystem ps = null;
-                    int index = (int)i;
 
-                    switch ((ParticleType)index) {
+                    switch ((ParticleType)i) {
                         case ParticleType.CONFETTI_GREEN:
                             ps = new ParticleSystem_ConfettiGreen();
                             ParticleSystemList.Add(ps);
