@@ -289,12 +289,12 @@ namespace BRABEDOR.Mapeditor
         //----------------------------------------------------------------------
         private static void ReadInEntity(XmlNode xnode) 
 		{
-            // The Name attribute must exist; if it is absent the indexer returns null and the cast
+            // The Name attribute must exist; if it is absent the indexer returns null and the
             // access throws.
             Entity entity = null;
 
 			// Read Props
-			string attVal = ((XmlAttribute)xnode.Attributes["Name"]).Value;
+			string attVal = xnode.Attributes["Name"].Value;
 
 			// Unrecognized names leave entity null and the node is silently skipped.
 			if (attVal == "BRABEDOR.Indicator")
