@@ -68,8 +68,7 @@ namespace BRABEDOR.Mapeditor
                         {
                             // mPickedUp is set even when nothing was under the cursor, so the next
                             // A press runs PutDown.
-                            bool result = PickUp();
-                            MapHUD.Instance.PickedUp = result;
+                            MapHUD.Instance.PickedUp = PickUp();
                             
                             mPickedUp = true;
                         }
