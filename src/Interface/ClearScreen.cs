@@ -173,7 +173,7 @@ namespace BRABEDOR.Interface
             set
             {
                 mTotalPoints = value;
-                mScoreString = Convert.ToString(HUD.Instance.NiceNumber(mTotalPoints));
+                mScoreString = HUD.Instance.NiceNumber(mTotalPoints);
             }
         }
 
