@@ -295,7 +295,7 @@ namespace BRABEDOR.Interface
                 // The time is rounded to whole units before formatting. The target is truncated by
                 // the int cast, so a target of 59.7 shows as 59.
                 mTimeElapsed = (float)Math.Round(value);
-                mVictoryStarText[2] = "(" + (HUD.Instance.NiceTimer(mTimeElapsed)) + "/" + (HUD.Instance.NiceTimer((int)mTargetTime)) + ")"; ;
+                mVictoryStarText[2] = "(" + (HUD.Instance.NiceTimer(mTimeElapsed)) + "/" + (HUD.Instance.NiceTimer((int)mTargetTime)) + ")";
             }
         }
 
@@ -308,7 +308,7 @@ namespace BRABEDOR.Interface
             set
             {
                 mTargetTime = value;
-                mVictoryStarText[2] = "(" + (HUD.Instance.NiceTimer(mTimeElapsed)) + "/" + (HUD.Instance.NiceTimer((int)mTargetTime)) + ")"; ;
+                mVictoryStarText[2] = "(" + (HUD.Instance.NiceTimer(mTimeElapsed)) + "/" + (HUD.Instance.NiceTimer((int)mTargetTime)) + ")";
             }
         }
 

@@ -206,9 +206,9 @@ namespace BRABEDOR.Interface
                 mMapHUD3_Pos = new Vector2(993.0f, 450.0f);
 
                 mAPosition = new Vector2(1100.0f, 645.0f);
-                mBPosition = new Vector2(1100.0f, 598.0f); ;
-                mXPosition = new Vector2(1100.0f, 550.0f); ;
-                mYPosition = new Vector2(1100.0f, 500.0f); ;
+                mBPosition = new Vector2(1100.0f, 598.0f);
+                mXPosition = new Vector2(1100.0f, 550.0f);
+                mYPosition = new Vector2(1100.0f, 500.0f);
 
                 mPropPosition = new Vector2(580.0f, 608.0f);
 
