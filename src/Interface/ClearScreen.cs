@@ -14,13 +14,13 @@ namespace BRABEDOR.Interface
 	public class ClearScreen
 	{
 		#region Declarations
+		/// <summary>
+		/// The order of these states is the order of the sequence. The stamp states run in the
+		/// same order as the columns in mVictoryStarText.
+		/// </summary>
 		enum CLEARSCREEN_STATE
 		{
 			SIGN_FADE,
-			/// <summary>
-			/// The order of these states is the order of the sequence. The stamp states run in the
-			/// same order as the columns in mVictoryStarText.
-			/// </summary>
 			SIGN_END,
 			WIN_DROP_DOWN,
 			WIN_FADE_IN_DELAY,
