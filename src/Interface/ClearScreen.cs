@@ -14,13 +14,13 @@ namespace BRABEDOR.Interface
 	public class ClearScreen
 	{
 		#region Declarations
+		/// <summary>
+		/// The order of these states is the order of the sequence. The stamp states run in the
+		/// same order as the columns in mVictoryStarText.
+		/// </summary>
 		enum CLEARSCREEN_STATE
 		{
 			SIGN_FADE,
-			/// <summary>
-			/// The order of these states is the order of the sequence. The stamp states run in the
-			/// same order as the columns in mVictoryStarText.
-			/// </summary>
 			SIGN_END,
 			WIN_DROP_DOWN,
 			WIN_FADE_IN_DELAY,
@@ -173,7 +173,7 @@ namespace BRABEDOR.Interface
             set
             {
                 mTotalPoints = value;
-                mScoreString = Convert.ToString(HUD.Instance.NiceNumber(mTotalPoints));
+                mScoreString = HUD.Instance.NiceNumber(mTotalPoints);
             }
         }
 
@@ -295,7 +295,7 @@ namespace BRABEDOR.Interface
                 // The time is rounded to whole units before formatting. The target is truncated by
                 // the int cast, so a target of 59.7 shows as 59.
                 mTimeElapsed = (float)Math.Round(value);
-                mVictoryStarText[2] = "(" + (HUD.Instance.NiceTimer(mTimeElapsed)) + "/" + (HUD.Instance.NiceTimer((int)mTargetTime)) + ")"; ;
+                mVictoryStarText[2] = "(" + (HUD.Instance.NiceTimer(mTimeElapsed)) + "/" + (HUD.Instance.NiceTimer((int)mTargetTime)) + ")";
             }
         }
 
@@ -308,7 +308,7 @@ namespace BRABEDOR.Interface
             set
             {
                 mTargetTime = value;
-                mVictoryStarText[2] = "(" + (HUD.Instance.NiceTimer(mTimeElapsed)) + "/" + (HUD.Instance.NiceTimer((int)mTargetTime)) + ")"; ;
+                mVictoryStarText[2] = "(" + (HUD.Instance.NiceTimer(mTimeElapsed)) + "/" + (HUD.Instance.NiceTimer((int)mTargetTime)) + ")";
             }
         }
 
