@@ -177,10 +177,10 @@ namespace BRABEDOR.Screens
             // Draws one bar for each rank reached, then the marker on the next unreached row. The
             // marker shows mStarText, the stars still needed. At 100 or more stars all six bars
             // show and no marker is drawn.
-            if (volatileStarLocalCount > 4)
+            if (volatileStarLocalCount > mRankIsHowManyStar1)
             {
                 ScreenManager.SpriteBatch.Draw(mRankBar1, mBoardPos + mRankPos1, mColor);
-                if (volatileStarLocalCount > 9)
+                if (volatileStarLocalCount > mRankIsHowManyStar2)
                 {
                     ScreenManager.SpriteBatch.Draw(mRankBar2, mBoardPos + mRankPos2, mColor);
                     if (volatileStarLocalCount > mRankIsHowManyStar3)
