@@ -19,7 +19,7 @@ namespace BRABEDOR.Screens
 
         Texture2D mBacking;
         Texture2D mArrow;
-        Texture2D mRankup;
+        Texture2D mNewArt;
         
         Vector2 mBackingPos;
         Vector2 mArrow1Pos;
@@ -53,7 +53,7 @@ namespace BRABEDOR.Screens
         {
             mBacking = ScreenManager.Content.Load<Texture2D>("./texture/caravan/rankup/notification_background");
             mArrow = ScreenManager.Content.Load<Texture2D>("./texture/caravan/rankup/notification_border");
-            mRankup = ScreenManager.Content.Load<Texture2D>("./texture/caravan/rankup/unlocked_new_art");
+            mNewArt = ScreenManager.Content.Load<Texture2D>("./texture/caravan/rankup/unlocked_new_art");
             mContinueA.Init(ScreenManager, new Vector2(900, 420));
 
             // The border starts a full width off its rest position and eases to zero.
@@ -78,7 +78,7 @@ namespace BRABEDOR.Screens
             ScreenManager.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend);
 
             ScreenManager.SpriteBatch.Draw(mBacking, mBackingPos, Utility.WhiteAlpha(mAlpha));
-            ScreenManager.SpriteBatch.Draw(mRankup, mNewArtPos, Utility.WhiteAlpha(mAlpha));
+            ScreenManager.SpriteBatch.Draw(mNewArt, mNewArtPos, Utility.WhiteAlpha(mAlpha));
 
             ScreenManager.SpriteBatch.Draw(mArrow, mArrow1Pos + mArrowOffset, Color.White);
 
