@@ -142,8 +142,8 @@ namespace BRABEDOR.Screens
         public override void Draw(GameTime gameTime)
         {
             Color normalColor = Utility.WhiteAlpha(TransitionAlpha);
-            Color notImportantColor = new Color((byte)200, (byte)200, (byte)200, (byte)TransitionAlpha);
-            Color notImportantColorAlpha = new Color((byte)128, (byte)128, (byte)128, (byte)TransitionAlpha);
+            Color notImportantColor = new Color((byte)200, (byte)200, (byte)200, TransitionAlpha);
+            Color notImportantColorAlpha = new Color((byte)128, (byte)128, (byte)128, TransitionAlpha);
             this.ScreenManager.FadeBackBufferToBlack( TransitionAlpha * 2 / 3);
 
             this.ScreenManager.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend);
@@ -251,8 +251,6 @@ namespace BRABEDOR.Screens
                 }
                 else
                 {
-                    float t = mAnimateTime / 1000.0f;
-
                     if (mAnimateRight)
                     {
                         // Moves from +682 down to 0 using ease-in-out-back, which briefly
