@@ -181,7 +181,7 @@ namespace BRABEDOR.Screens
             ScreenManager.SpriteBatch.Draw(mArrow, mArrow1, null, colorMain, 0f, mArrowMid, mArrowScale1, SpriteEffects.FlipHorizontally, 0f);
             ScreenManager.SpriteBatch.Draw(mArrow, mArrow2, null, colorMain, 0f, mArrowMid, mArrowScale2, SpriteEffects.None, 0f);
 
-            mBGoBack.Draw(ScreenManager, ((float)TransitionAlpha) / (float)byte.MaxValue);
+            mBGoBack.Draw(ScreenManager, ((float)TransitionAlpha) / byte.MaxValue);
 
             ScreenManager.SpriteBatch.End();
         }
