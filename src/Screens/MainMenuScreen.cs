@@ -496,7 +496,7 @@ namespace BRABEDOR.Screens
             // Eight building slots, each one fence width apart, starting at x 160. Y is 540 plus
             // the fence height, so each position marks the bottom of a slot. Buildings are drawn
             // shifted up by their own height.
-            fixedBuildingWidth = new Vector2((float)t_Fence.Width, 0);
+            fixedBuildingWidth = new Vector2(t_Fence.Width, 0);
             buildingPositions = new List<Vector2>();
 
             Vector2 pos = new Vector2( 160, 540 + t_Fence.Height );
@@ -1933,7 +1933,7 @@ namespace BRABEDOR.Screens
                 Color abc = Utility.WhiteAlpha(alpha);
 
                 // The cursor light is drawn at half the view's alpha.
-                Color abc2 = new Color(255, 255, 255, (int)((byte)(abc.A >> 1)));
+                Color abc2 = new Color(255, 255, 255, abc.A >> 1);
                 Color customsize = new Color(255, 0, 0, (int)(abc.A));
                 Color redcolor = new Color(255, 180, 0, (int)(abc.A));
 
