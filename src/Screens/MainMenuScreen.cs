@@ -490,7 +490,7 @@ namespace BRABEDOR.Screens
 
             // Vertical origin of the cursor light, measured from its bottom edge so that the light
             // scales up from the base of a building.
-            mLightSelectorOrigin.Y = t_CursorLight.Height - mArena2Start;
+            mLightSelectorOrigin.Y = t_CursorLight.Height - 10;
 
             t_storyMapFontBig = ScreenManager.Instance.Content.Load<SpriteFont>("./font/BiondiWorldMapBig");
             // Eight building slots, each one fence width apart, starting at x 160. Y is 540 plus
