@@ -1930,17 +1930,17 @@ namespace BRABEDOR.Screens
                 // The slot view never shows brighter than the menu background fade. Convert.ToByte
                 // rounds the float alpha to the nearest whole value.
                 byte alpha = Convert.ToByte(MathHelper.Min(backgroundColor.A, a_mBgCustomAlpha));
-                Color abc = Utility.WhiteAlpha(alpha);
+                Color viewColor = Utility.WhiteAlpha(alpha);
 
                 // The cursor light is drawn at half the view's alpha.
-                Color abc2 = new Color(255, 255, 255, abc.A >> 1);
-                Color customsize = new Color(255, 0, 0, (int)(abc.A));
-                Color redcolor = new Color(255, 180, 0, (int)(abc.A));
+                Color cursorLightColor = new Color(255, 255, 255, viewColor.A >> 1);
+                Color numberColor = new Color(255, 0, 0, (int)(viewColor.A));
+                Color redcolor = new Color(255, 180, 0, (int)(viewColor.A));
 
-                CustomMapBackgound.Instance.Draw(abc);
+                CustomMapBackgound.Instance.Draw(viewColor);
 
                 // The cursor light is drawn before the buildings so that they sit in front of it.
-                this.ScreenManager.SpriteBatch.Draw(t_CursorLight, buildingPositions[mCustomMenuSelect], null, abc2, 0.0f, mLightSelectorOrigin, mLightSelectorScaleFactor, SpriteEffects.None, 0);
+                this.ScreenManager.SpriteBatch.Draw(t_CursorLight, buildingPositions[mCustomMenuSelect], null, cursorLightColor, 0.0f, mLightSelectorOrigin, mLightSelectorScaleFactor, SpriteEffects.None, 0);
 
                 for (int i = 0; i < Convert.ToByte(MaxNumBuilding); ++i)
                 {
@@ -1948,44 +1948,44 @@ namespace BRABEDOR.Screens
                     // between its width and the fence width, and lifted by its own height. Any
                     // other theme draws the empty fence.
                     if (ProgressTracker.Instance.CustomInfo[i].Theme == "casino")
-                        this.ScreenManager.SpriteBatch.Draw(t_CasinoBuilding, buildingPositions[i] - new Vector2((t_CasinoBuilding.Width - t_Fence.Width) / 2, t_CasinoBuilding.Height), abc);
+                        this.ScreenManager.SpriteBatch.Draw(t_CasinoBuilding, buildingPositions[i] - new Vector2((t_CasinoBuilding.Width - t_Fence.Width) / 2, t_CasinoBuilding.Height), viewColor);
                     else if (ProgressTracker.Instance.CustomInfo[i].Theme == "lowtown")
-                        this.ScreenManager.SpriteBatch.Draw(t_LowTownBuilding, buildingPositions[i] - new Vector2((t_LowTownBuilding.Width - t_Fence.Width) / 2, t_LowTownBuilding.Height), abc);
+                        this.ScreenManager.SpriteBatch.Draw(t_LowTownBuilding, buildingPositions[i] - new Vector2((t_LowTownBuilding.Width - t_Fence.Width) / 2, t_LowTownBuilding.Height), viewColor);
                     else if (ProgressTracker.Instance.CustomInfo[i].Theme == "restaurant")
-                        this.ScreenManager.SpriteBatch.Draw(t_RestaurantBuilding, buildingPositions[i] - new Vector2((t_RestaurantBuilding.Width - t_Fence.Width) / 2, t_RestaurantBuilding.Height), abc);
+                        this.ScreenManager.SpriteBatch.Draw(t_RestaurantBuilding, buildingPositions[i] - new Vector2((t_RestaurantBuilding.Width - t_Fence.Width) / 2, t_RestaurantBuilding.Height), viewColor);
                     else
-                        this.ScreenManager.SpriteBatch.Draw(t_Fence, buildingPositions[i] - new Vector2(0, t_Fence.Height), abc);
+                        this.ScreenManager.SpriteBatch.Draw(t_Fence, buildingPositions[i] - new Vector2(0, t_Fence.Height), viewColor);
                 }
 
-                CustomMapforeground.Instance.Draw(abc);
+                CustomMapforeground.Instance.Draw(viewColor);
 
-                this.ScreenManager.SpriteBatch.Draw(t_storyLvlTitle, p_storyWorldMapTitle, abc);
+                this.ScreenManager.SpriteBatch.Draw(t_storyLvlTitle, p_storyWorldMapTitle, viewColor);
 
                 if (ProgressTracker.Instance.CustomInfo[mCustomMenuSelect].Completed)
                 {
-                    this.ScreenManager.SpriteBatch.Draw(t_storyAchieveComplete, p_storyAchieveComplete, abc);
+                    this.ScreenManager.SpriteBatch.Draw(t_storyAchieveComplete, p_storyAchieveComplete, viewColor);
                 }
                 if (ProgressTracker.Instance.CustomInfo[mCustomMenuSelect].SpecialStar)
                 {
-                    this.ScreenManager.SpriteBatch.Draw(t_storyAchieveSecert, p_storyAchieveSecert, abc);
+                    this.ScreenManager.SpriteBatch.Draw(t_storyAchieveSecert, p_storyAchieveSecert, viewColor);
                 }
                 if (ProgressTracker.Instance.CustomInfo[mCustomMenuSelect].CollectedAll)
                 {
-                    this.ScreenManager.SpriteBatch.Draw(t_storyAchieveBalloon, p_storyAchieveBalloon, abc);
+                    this.ScreenManager.SpriteBatch.Draw(t_storyAchieveBalloon, p_storyAchieveBalloon, viewColor);
                 }
                 if (ProgressTracker.Instance.CustomInfo[mCustomMenuSelect].FinishOnTime)
                 {
-                    this.ScreenManager.SpriteBatch.Draw(t_storyAchieveTime, p_storyAchieveTime, abc);
+                    this.ScreenManager.SpriteBatch.Draw(t_storyAchieveTime, p_storyAchieveTime, viewColor);
                 }
                 if (ProgressTracker.Instance.CustomInfo[mCustomMenuSelect].CleanFinish)
                 {
-                    this.ScreenManager.SpriteBatch.Draw(t_storyAchieveLifes, p_storyAchieveScore, abc);
+                    this.ScreenManager.SpriteBatch.Draw(t_storyAchieveLifes, p_storyAchieveScore, viewColor);
                 }
 
                 string messageNum = Convert.ToString(mCustomMenuSelect + 1);
                 Vector2 stringNum = t_storyMapFontBig.MeasureString(messageNum) * 0.5f;
 
-                this.ScreenManager.SpriteBatch.DrawString(t_storyMapFontBig, messageNum, p_StorymapNumber, customsize, 0.0f, stringNum, 0.4f, SpriteEffects.None, 0);
+                this.ScreenManager.SpriteBatch.DrawString(t_storyMapFontBig, messageNum, p_StorymapNumber, numberColor, 0.0f, stringNum, 0.4f, SpriteEffects.None, 0);
                 this.ScreenManager.SpriteBatch.DrawString(t_storyMapFontBig, ProgressTracker.Instance.CustomInfo[mCustomMenuSelect].Name.ToUpper(), p_StorymapName, redcolor, 0.0f, t_storyMapFontBig.MeasureString(ProgressTracker.Instance.CustomInfo[mCustomMenuSelect].Name.ToUpper()) * 0.5f, new Vector2(0.75f, 1.0f), SpriteEffects.None, 0);
 
                 // The score is shown divided by 100, with integer division dropping the remainder.
@@ -1997,31 +1997,31 @@ namespace BRABEDOR.Screens
 
             if (mCurrState == MainMenuState.STORY_SELECT_STATE || mPrevState == MainMenuState.STORY_SELECT_STATE)
             {
-                Color abc = Utility.WhiteAlpha((byte)a_mBgStoryAlpha);
-                Color redcolor = new Color(255, 180, 0, (int)(abc.A));
-                Color customsize = new Color(255, 0, 0, (int)(abc.A));
-                Color abc2 = Utility.WhiteAlpha((byte)(a_mBgStoryAlpha < b_buildingglow ? a_mBgStoryAlpha : b_buildingglow));
+                Color viewColor = Utility.WhiteAlpha((byte)a_mBgStoryAlpha);
+                Color redcolor = new Color(255, 180, 0, (int)(viewColor.A));
+                Color numberColor = new Color(255, 0, 0, (int)(viewColor.A));
+                Color glowColor = Utility.WhiteAlpha((byte)(a_mBgStoryAlpha < b_buildingglow ? a_mBgStoryAlpha : b_buildingglow));
 
-                this.ScreenManager.SpriteBatch.Draw(t_storyWorldMap, p_storyWorldMap, abc);
-                this.ScreenManager.SpriteBatch.Draw(t_storyClouds, p_storyCloudScroll[0] + p_storyCloudPos, abc);
-                this.ScreenManager.SpriteBatch.Draw(t_storyClouds, p_storyCloudScroll[1] + p_storyCloudPos, abc);
-                this.ScreenManager.SpriteBatch.Draw(t_storyBuildingBG, p_storyWorldMap, abc);
+                this.ScreenManager.SpriteBatch.Draw(t_storyWorldMap, p_storyWorldMap, viewColor);
+                this.ScreenManager.SpriteBatch.Draw(t_storyClouds, p_storyCloudScroll[0] + p_storyCloudPos, viewColor);
+                this.ScreenManager.SpriteBatch.Draw(t_storyClouds, p_storyCloudScroll[1] + p_storyCloudPos, viewColor);
+                this.ScreenManager.SpriteBatch.Draw(t_storyBuildingBG, p_storyWorldMap, viewColor);
 
                 // The top arena spotlights and its unlocked art appear only once the first
                 // top-arena level (10) is unlocked.
                 if (!ProgressTracker.Instance.StoryInfo[mArena2Start].Locked)
                 {
-                    this.ScreenManager.SpriteBatch.Draw(t_storySpotLight, p_storySpotlightPos[2], null, abc, mSpotlight2.GetRotation(), p_storySpotlightOrgin, 1.0f, SpriteEffects.None, 0);
-                    this.ScreenManager.SpriteBatch.Draw(t_storySpotLight, p_storySpotlightPos[3], null, abc, -mSpotlight2.GetRotation(), p_storySpotlightOrgin, 1.0f, SpriteEffects.None, 0);
+                    this.ScreenManager.SpriteBatch.Draw(t_storySpotLight, p_storySpotlightPos[2], null, viewColor, mSpotlight2.GetRotation(), p_storySpotlightOrgin, 1.0f, SpriteEffects.None, 0);
+                    this.ScreenManager.SpriteBatch.Draw(t_storySpotLight, p_storySpotlightPos[3], null, viewColor, -mSpotlight2.GetRotation(), p_storySpotlightOrgin, 1.0f, SpriteEffects.None, 0);
                 }
 
                 if (!ProgressTracker.Instance.StoryInfo[mArena2Start].Locked)
                 {
-                    this.ScreenManager.SpriteBatch.Draw(t_storyTopArenaUnlocked, p_storyTopArena, abc);
+                    this.ScreenManager.SpriteBatch.Draw(t_storyTopArenaUnlocked, p_storyTopArena, viewColor);
                 }
                 else
                 {
-                    this.ScreenManager.SpriteBatch.Draw(t_storyTopArenaLocked, p_storyTopArena, abc);
+                    this.ScreenManager.SpriteBatch.Draw(t_storyTopArenaLocked, p_storyTopArena, viewColor);
                 }
                 
                 // The top-arena points are drawn before the bottom arena art, so the bottom arena
@@ -2030,40 +2030,40 @@ namespace BRABEDOR.Screens
                 {
                     if (ProgressTracker.Instance.StoryInfo[i].Locked)
                     {
-                        this.ScreenManager.SpriteBatch.Draw(t_storyPointLocked, p_storySelectionPoint[i]+p_storySelectionPointOffset, abc);
+                        this.ScreenManager.SpriteBatch.Draw(t_storyPointLocked, p_storySelectionPoint[i]+p_storySelectionPointOffset, viewColor);
                     }
                     else if (ProgressTracker.Instance.StoryInfo[i].Completed)
                     {
-                        this.ScreenManager.SpriteBatch.Draw(t_storySelectorStar, p_storySelectionPoint[i] + p_storySelectorCompletedOffset, abc);
+                        this.ScreenManager.SpriteBatch.Draw(t_storySelectorStar, p_storySelectionPoint[i] + p_storySelectorCompletedOffset, viewColor);
                     }
                     else
                     {
-                        this.ScreenManager.SpriteBatch.Draw(t_storyPointUnlocked, p_storySelectionPoint[i]+p_storySelectorUnlocked, abc);
+                        this.ScreenManager.SpriteBatch.Draw(t_storyPointUnlocked, p_storySelectionPoint[i]+p_storySelectorUnlocked, viewColor);
                     }
                 }
 
                 if (!ProgressTracker.Instance.StoryInfo[mArena2Start].Locked)
                 {
-                    this.ScreenManager.SpriteBatch.Draw(t_storySpotLight, p_storySpotlightPos[0], null, abc, mSpotlight1.GetRotation(), p_storySpotlightOrgin, 1.0f, SpriteEffects.None, 0);
-                    this.ScreenManager.SpriteBatch.Draw(t_storySpotLight, p_storySpotlightPos[1], null, abc, -mSpotlight1.GetRotation(), p_storySpotlightOrgin, 1.0f, SpriteEffects.None, 0);
+                    this.ScreenManager.SpriteBatch.Draw(t_storySpotLight, p_storySpotlightPos[0], null, viewColor, mSpotlight1.GetRotation(), p_storySpotlightOrgin, 1.0f, SpriteEffects.None, 0);
+                    this.ScreenManager.SpriteBatch.Draw(t_storySpotLight, p_storySpotlightPos[1], null, viewColor, -mSpotlight1.GetRotation(), p_storySpotlightOrgin, 1.0f, SpriteEffects.None, 0);
                 }
 
-                this.ScreenManager.SpriteBatch.Draw(t_storyBottomArenaUnlocked, p_storyBottomArena, abc);
-                this.ScreenManager.SpriteBatch.Draw(t_storyBottomArenaGlowing, p_storyBottomArena, abc2);
+                this.ScreenManager.SpriteBatch.Draw(t_storyBottomArenaUnlocked, p_storyBottomArena, viewColor);
+                this.ScreenManager.SpriteBatch.Draw(t_storyBottomArenaGlowing, p_storyBottomArena, glowColor);
 
                 for (int i = 0; i < MAXLEVELS_PER_WORLD; ++i)
                 {
                     if (ProgressTracker.Instance.StoryInfo[i].Locked)
                     {
-                        this.ScreenManager.SpriteBatch.Draw(t_storyPointLocked, p_storySelectionPoint[i] + p_storySelectionPointOffset, abc);
+                        this.ScreenManager.SpriteBatch.Draw(t_storyPointLocked, p_storySelectionPoint[i] + p_storySelectionPointOffset, viewColor);
                     }
                     else if (ProgressTracker.Instance.StoryInfo[i].Completed)
                     {
-                        this.ScreenManager.SpriteBatch.Draw(t_storySelectorStar, p_storySelectionPoint[i] + p_storySelectorCompletedOffset, abc);
+                        this.ScreenManager.SpriteBatch.Draw(t_storySelectorStar, p_storySelectionPoint[i] + p_storySelectorCompletedOffset, viewColor);
                     }
                     else
                     {
-                        this.ScreenManager.SpriteBatch.Draw(t_storyPointUnlocked, p_storySelectionPoint[i] + p_storySelectorUnlocked, abc);
+                        this.ScreenManager.SpriteBatch.Draw(t_storyPointUnlocked, p_storySelectionPoint[i] + p_storySelectorUnlocked, viewColor);
                     }
                 }
 
@@ -2073,11 +2073,11 @@ namespace BRABEDOR.Screens
                 {
                     if (ProgressTracker.Instance.StoryInfo[mSecretLevel1].Completed)
                     {
-                        this.ScreenManager.SpriteBatch.Draw(t_storySelectorStar, p_storySelectionPoint[mSecretLevel1] + p_storySelectorCompletedOffset, abc);
+                        this.ScreenManager.SpriteBatch.Draw(t_storySelectorStar, p_storySelectionPoint[mSecretLevel1] + p_storySelectorCompletedOffset, viewColor);
                     }
                     else
                     {
-                        this.ScreenManager.SpriteBatch.Draw(t_storyPointUnlocked, p_storySelectionPoint[mSecretLevel1] + p_storySelectorUnlocked, abc);
+                        this.ScreenManager.SpriteBatch.Draw(t_storyPointUnlocked, p_storySelectionPoint[mSecretLevel1] + p_storySelectorUnlocked, viewColor);
                     }
                 }
 
@@ -2085,57 +2085,57 @@ namespace BRABEDOR.Screens
                 {
                     if (ProgressTracker.Instance.StoryInfo[mSecretLevel2].Completed)
                     {
-                        this.ScreenManager.SpriteBatch.Draw(t_storySelectorStar, p_storySelectionPoint[mSecretLevel2] + p_storySelectorCompletedOffset, abc);
+                        this.ScreenManager.SpriteBatch.Draw(t_storySelectorStar, p_storySelectionPoint[mSecretLevel2] + p_storySelectorCompletedOffset, viewColor);
                     }
                     else
                     {
-                        this.ScreenManager.SpriteBatch.Draw(t_storyPointUnlocked, p_storySelectionPoint[mSecretLevel2] + p_storySelectorUnlocked, abc);
+                        this.ScreenManager.SpriteBatch.Draw(t_storyPointUnlocked, p_storySelectionPoint[mSecretLevel2] + p_storySelectorUnlocked, viewColor);
                     }
                 }
 
-                this.ScreenManager.SpriteBatch.Draw( t_storyLvlTitle, p_storyWorldMapTitle, abc );
+                this.ScreenManager.SpriteBatch.Draw( t_storyLvlTitle, p_storyWorldMapTitle, viewColor );
 
                 // An icon with a pending stamp is drawn at its animated scale and replaces the
                 // static icon until its bit is cleared.
                 if ( ( mStoryNewFlags & 0x01 ) > 0 )
                 {
-                    this.ScreenManager.SpriteBatch.Draw(t_storyAchieveComplete, p_storyAchieveComplete, null, abc, 0.0f, Vector2.Zero, mStoryNewStars[0], SpriteEffects.None, 0 );
+                    this.ScreenManager.SpriteBatch.Draw(t_storyAchieveComplete, p_storyAchieveComplete, null, viewColor, 0.0f, Vector2.Zero, mStoryNewStars[0], SpriteEffects.None, 0 );
                 }
                 else if ( ProgressTracker.Instance.StoryInfo[mStoryMenuSelect].Completed )
                 {                    
-                    this.ScreenManager.SpriteBatch.Draw( t_storyAchieveComplete, p_storyAchieveComplete, abc );
+                    this.ScreenManager.SpriteBatch.Draw( t_storyAchieveComplete, p_storyAchieveComplete, viewColor );
                 }
                 if ((mStoryNewFlags & 0x02) > 0)
                 {
-                    this.ScreenManager.SpriteBatch.Draw(t_storyAchieveBalloon, p_storyAchieveBalloon, null, abc, 0.0f, Vector2.Zero, mStoryNewStars[1], SpriteEffects.None, 0);
+                    this.ScreenManager.SpriteBatch.Draw(t_storyAchieveBalloon, p_storyAchieveBalloon, null, viewColor, 0.0f, Vector2.Zero, mStoryNewStars[1], SpriteEffects.None, 0);
                 }
                 else if (ProgressTracker.Instance.StoryInfo[mStoryMenuSelect].CollectedAll)
                 {
-                    this.ScreenManager.SpriteBatch.Draw(t_storyAchieveBalloon, p_storyAchieveBalloon, abc);
+                    this.ScreenManager.SpriteBatch.Draw(t_storyAchieveBalloon, p_storyAchieveBalloon, viewColor);
                 }
                 if ((mStoryNewFlags & 0x04) > 0)
                 {
-                    this.ScreenManager.SpriteBatch.Draw(t_storyAchieveTime, p_storyAchieveTime, null, abc, 0.0f, Vector2.Zero, mStoryNewStars[2], SpriteEffects.None, 0 );
+                    this.ScreenManager.SpriteBatch.Draw(t_storyAchieveTime, p_storyAchieveTime, null, viewColor, 0.0f, Vector2.Zero, mStoryNewStars[2], SpriteEffects.None, 0 );
                 }
                 else if ( ProgressTracker.Instance.StoryInfo[mStoryMenuSelect].FinishOnTime )
                 {
-                    this.ScreenManager.SpriteBatch.Draw( t_storyAchieveTime, p_storyAchieveTime, abc );
+                    this.ScreenManager.SpriteBatch.Draw( t_storyAchieveTime, p_storyAchieveTime, viewColor );
                 }
                 if ((mStoryNewFlags & 0x08) > 0)
                 {
-                    this.ScreenManager.SpriteBatch.Draw(t_storyAchieveSecert, p_storyAchieveSecert, null, abc, 0.0f, Vector2.Zero, mStoryNewStars[3], SpriteEffects.None, 0 );
+                    this.ScreenManager.SpriteBatch.Draw(t_storyAchieveSecert, p_storyAchieveSecert, null, viewColor, 0.0f, Vector2.Zero, mStoryNewStars[3], SpriteEffects.None, 0 );
                 }
                 else if ( ProgressTracker.Instance.StoryInfo[mStoryMenuSelect].SpecialStar )
                 {
-                    this.ScreenManager.SpriteBatch.Draw( t_storyAchieveSecert, p_storyAchieveSecert, abc );
+                    this.ScreenManager.SpriteBatch.Draw( t_storyAchieveSecert, p_storyAchieveSecert, viewColor );
                 }
                 if ((mStoryNewFlags & 0x10) > 0)
                 {
-                    this.ScreenManager.SpriteBatch.Draw(t_storyAchieveLifes, p_storyAchieveScore, null, abc, 0.0f, Vector2.Zero, mStoryNewStars[4], SpriteEffects.None, 0 );
+                    this.ScreenManager.SpriteBatch.Draw(t_storyAchieveLifes, p_storyAchieveScore, null, viewColor, 0.0f, Vector2.Zero, mStoryNewStars[4], SpriteEffects.None, 0 );
                 }
                 else if ( ProgressTracker.Instance.StoryInfo[mStoryMenuSelect].CleanFinish )
                 {
-                    this.ScreenManager.SpriteBatch.Draw( t_storyAchieveLifes, p_storyAchieveScore, abc );
+                    this.ScreenManager.SpriteBatch.Draw( t_storyAchieveLifes, p_storyAchieveScore, viewColor );
                 }
 
                 string messageNum;
@@ -2156,7 +2156,7 @@ namespace BRABEDOR.Screens
 
                 Vector2 stringNum = t_storyMapFontBig.MeasureString(messageNum) * 0.5f;
 
-                this.ScreenManager.SpriteBatch.DrawString(t_storyMapFontBig, messageNum, p_StorymapNumber, customsize, 0.0f, stringNum, 0.4f, SpriteEffects.None, 0);
+                this.ScreenManager.SpriteBatch.DrawString(t_storyMapFontBig, messageNum, p_StorymapNumber, numberColor, 0.0f, stringNum, 0.4f, SpriteEffects.None, 0);
                 this.ScreenManager.SpriteBatch.DrawString(t_storyMapFontBig, ProgressTracker.Instance.StoryInfo[mStoryMenuSelect].Name, p_StorymapName, redcolor, 0.0f, t_storyMapFontBig.MeasureString(ProgressTracker.Instance.StoryInfo[mStoryMenuSelect].Name) * 0.5f, new Vector2(0.75f, 1.0f), SpriteEffects.None, 0);
 
                 string messageFan = Convert.ToString(ProgressTracker.Instance.StoryInfo[mStoryMenuSelect].Score / 100);
@@ -2165,7 +2165,7 @@ namespace BRABEDOR.Screens
                 this.ScreenManager.SpriteBatch.DrawString(t_storyMapFontBig, messageFan, p_StorymapFan, redcolor, 0.0f, stringFan, new Vector2(0.3f, 0.65f), SpriteEffects.None, 0);
                 // The selector is anchored at its negated offset, so its scale pulse grows out of
                 // the level point.
-                this.ScreenManager.SpriteBatch.Draw(t_storySelector, p_storySelectionPoint[mStoryMenuSelect], null, abc, 0.0f, -p_storySelector, mStoryLightSelectorScaleFactor, SpriteEffects.None, 0);
+                this.ScreenManager.SpriteBatch.Draw(t_storySelector, p_storySelectionPoint[mStoryMenuSelect], null, viewColor, 0.0f, -p_storySelector, mStoryLightSelectorScaleFactor, SpriteEffects.None, 0);
             }
 
             if (mCurrState == MainMenuState.STORY_STATUS_STATE || mPrevState == MainMenuState.STORY_STATUS_STATE)
@@ -2175,12 +2175,12 @@ namespace BRABEDOR.Screens
                 float statusAlpha = mStoryStatusAlpha > 255.0f ? 255.0f : mStoryStatusAlpha;
                 statusAlpha = statusAlpha < 0.0f ? 0.0f : statusAlpha;
 
-                Color abcd = Utility.WhiteAlpha((byte)statusAlpha);
+                Color statusColor = Utility.WhiteAlpha((byte)statusAlpha);
 
-                CaravanBackground.Instance.Draw(abcd);
+                CaravanBackground.Instance.Draw(statusColor);
 
                 Caravan.Instance.Draw();
-                CaravanRoad.Instance.Draw(abcd);
+                CaravanRoad.Instance.Draw(statusColor);
             }
 
             if (mCurrState != MainMenuState.SHOWTIME_LOGO_STATE)
