@@ -235,8 +235,8 @@ namespace BRABEDOR.Screens
                     MapEditorFunc.AddEntity(EntityType.GOALPOST);
                 }
 
-                Props collectach1 = EntitiesManager.GetFirstCollectableStar();
-                if (collectach1 == null)
+                Props star = EntitiesManager.GetFirstCollectableStar();
+                if (star == null)
                 {
                     MapEditorCursor.Instance.Position = new Vector2(ThemeManager.Instance.MapWidth >> 1, 400);
                     MapEditorFunc.AddEntity(EntityType.COLLECTABLESTAR);
