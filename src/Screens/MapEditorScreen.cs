@@ -589,7 +589,7 @@ namespace BRABEDOR.Screens
             if (IsActive)
             {
                 //Update physics
-                PhysicsHelper.PhysicsSimulator.Update((float)gameTime.ElapsedGameTime.Milliseconds * 0.001f);
+                PhysicsHelper.PhysicsSimulator.Update(gameTime.ElapsedGameTime.Milliseconds * 0.001f);
             }
 
             // The camera follows the cursor only once no ease is running, so the return ease from
@@ -701,7 +701,7 @@ namespace BRABEDOR.Screens
                     // In GAME_PLAY the camera ease, physics, game mode and tricks all advance. A
                     // game condition other than INPROGRESS moves the test to GAME_OVER on the same
                     // frame.
-                    PhysicsHelper.PhysicsSimulator.Update((float)gameTime.ElapsedGameTime.Milliseconds * 0.001f);
+                    PhysicsHelper.PhysicsSimulator.Update(gameTime.ElapsedGameTime.Milliseconds * 0.001f);
                     GamePlayManager.Instance.Update(gameTime.ElapsedGameTime.Milliseconds);
 
                     //Update tricks
@@ -717,7 +717,7 @@ namespace BRABEDOR.Screens
                 else if (mCurrState == GameStates.GAME_OVER)
                 {
                     // Physics keeps running in GAME_OVER so bodies settle behind the clear screen.
-                    PhysicsHelper.PhysicsSimulator.Update((float)gameTime.ElapsedGameTime.Milliseconds * 0.001f);
+                    PhysicsHelper.PhysicsSimulator.Update(gameTime.ElapsedGameTime.Milliseconds * 0.001f);
 
                     ClearScreen.Instance.Update(gameTime.ElapsedGameTime.Milliseconds);
 
