@@ -307,8 +307,8 @@ namespace BRABEDOR.Screens
             // ExitScreen.
             if (IsExiting)
             {
-                mInterp = (float)mStatsLeft.Width - MotionTweener.EaseOutBack(mDuration, 0, mStatsLeft.Width, 700);
-                mInterp2 = (float)mPauseScreen.Height - MotionTweener.EaseOutBack(mDuration, 0, mPauseScreen.Height, 700);
+                mInterp = mStatsLeft.Width - MotionTweener.EaseOutBack(mDuration, 0, mStatsLeft.Width, 700);
+                mInterp2 = mPauseScreen.Height - MotionTweener.EaseOutBack(mDuration, 0, mPauseScreen.Height, 700);
             }
 
 
