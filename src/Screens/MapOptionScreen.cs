@@ -173,7 +173,7 @@ namespace BRABEDOR.Screens
                     mParent.LevelName = mMapName;
                     mParent.TargetTime = (int)mTargetTime;
                     MapEditorImport.MapName = mMapName;
-                    ((ShowTimeMode)GamePlayManager.Instance.GameMode).TargetTime = (float)mTargetTime;
+                    ((ShowTimeMode)GamePlayManager.Instance.GameMode).TargetTime = mTargetTime;
 
                     MapEditorFunc.QuickSaveMap();
                     // TimeElapsed is seeded with the target time too, so a newly saved map records
@@ -306,7 +306,7 @@ namespace BRABEDOR.Screens
         {
             // Same save sequence as the Start button, followed by leaving the editor.
             MapEditorImport.MapName = mMapName;
-            ((ShowTimeMode)GamePlayManager.Instance.GameMode).TargetTime = (float)mTargetTime;
+            ((ShowTimeMode)GamePlayManager.Instance.GameMode).TargetTime = mTargetTime;
             MapEditorFunc.QuickSaveMap();
             ProgressTracker.Instance.CustomInfo[mLevel].Name = MapEditorImport.MapName;
             ProgressTracker.Instance.CustomInfo[mLevel].TimeElapsed = (int)mTargetTime;
