@@ -405,7 +405,7 @@ namespace BRABEDOR.Screens
             ScreenManager.SpriteBatch.DrawString(mFont, mMapName, mMapNamePosition, new Color(0, 0, 0, (int)(TransitionAlpha)));
 
             // The theme highlight moves 29 pixels per theme index down the list.
-            ScreenManager.SpriteBatch.Draw(mSelector, mThemeSelectorPosition + (float)(mSelectedTheme * 29) * Vector2.UnitY, null, cFadeWhite, 0f, mSelectorOrigin, mThemeSelectorScale, SpriteEffects.None, 0f);
+            ScreenManager.SpriteBatch.Draw(mSelector, mThemeSelectorPosition + mSelectedTheme * 29 * Vector2.UnitY, null, cFadeWhite, 0f, mSelectorOrigin, mThemeSelectorScale, SpriteEffects.None, 0f);
             // Theme names are drawn straight from the enum names, one per line at 1.2 times the
             // font height.
             for(int i = 0; i <= (int)Theme.RESTAURANT; i++)
