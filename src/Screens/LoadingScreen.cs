@@ -447,7 +447,7 @@ namespace BRABEDOR.Screens
                 {
                     // The button icon uses the lower of its pulse and the prompt's fade-in alpha,
                     // so it never shows before the text does.
-                    ScreenManager.Instance.SpriteBatch.Draw(mATexture, mAPosition, (Rectangle?)null, 
+                    ScreenManager.Instance.SpriteBatch.Draw(mATexture, mAPosition, null, 
                         Utility.WhiteAlpha(Convert.ToByte(Math.Min(mAButtonFade, mMsg2Alpha))), 
                         0, mAOrigin, 0.35f, SpriteEffects.None, 0);
 
@@ -459,7 +459,7 @@ namespace BRABEDOR.Screens
                     ScreenManager.Instance.SpriteBatch.DrawString(mFont, mLoadingText, mLoadingTextPosition, new Color((byte)200, (byte)200, (byte)200, Convert.ToByte(mMsg1Alpha)),
                         0, Vector2.Zero, 1, SpriteEffects.None, 0);
 
-                    ScreenManager.Instance.SpriteBatch.Draw(mLoadingSlinky, mSlinkyPosition, (Rectangle?)null, Utility.WhiteAlpha(Convert.ToByte(mMsg1Alpha)),
+                    ScreenManager.Instance.SpriteBatch.Draw(mLoadingSlinky, mSlinkyPosition, null, Utility.WhiteAlpha(Convert.ToByte(mMsg1Alpha)),
                         mSlinkyRotation, mSlinkyOrigin, 0.7f, SpriteEffects.None, 0);
                 }
 
