@@ -54,23 +54,23 @@ namespace BRABEDOR.Screens
             switch (entryIndex)
             {
                 // Regenerates default progress and resets the story menu to the first level.
-                case 0:
+                case (int)CheatMainMenuEnum.RESETSTATUS:
                     ProgressTracker.Instance.GenerateDefaultFile();
                     MainMenuScreen.StoryMenuSetNextLevel(0);
                     break;
 
-                case 1:
+                case (int)CheatMainMenuEnum.UNLOCKALLSTORY:
                     foreach (LevelData data in ProgressTracker.Instance.StoryInfo)
                     {
                         data.Locked = false;
                     }
                     break;
 
-                case 2:
+                case (int)CheatMainMenuEnum.RESETRANK:
                     ProgressTracker.Instance.Rank = Rank.UNKNOWN;
                     break;
 
-                case 3:
+                case (int)CheatMainMenuEnum.MAXRANK:
                     ProgressTracker.Instance.Rank = Rank.LEGEND;
                     foreach (LevelData data in ProgressTracker.Instance.StoryInfo)
                     {
@@ -79,7 +79,7 @@ namespace BRABEDOR.Screens
                     }   
                     break;
 
-                case 4:
+                case (int)CheatMainMenuEnum.RESETCARAVAN:
                     ProgressTracker.Instance.Wheel = false;
                     ProgressTracker.Instance.Body = false;
                     ProgressTracker.Instance.Window = false;
@@ -89,7 +89,7 @@ namespace BRABEDOR.Screens
                     ProgressTracker.Instance.Side = false;
                     ProgressTracker.Instance.Roof = false;
                     break;
-                case 5:
+                case (int)CheatMainMenuEnum.PIMPEDCARAVAN:
                     ProgressTracker.Instance.Wheel = true;
                     ProgressTracker.Instance.Body = true;
                     ProgressTracker.Instance.Window = true;
@@ -100,13 +100,13 @@ namespace BRABEDOR.Screens
                     ProgressTracker.Instance.Roof = true;
                     break;
 
-                case 6:
+                case (int)CheatMainMenuEnum.GIVEALLENTITY:
                     ProgressTracker.Instance.MapEditorLastEntity = EntityType.BRICK_WALL_JUMP;
                     break;
 
                 // The label at this index mentions deleting files, but this case only adds a
                 // notification.
-                case 7:
+                case (int)CheatMainMenuEnum.SHOWANOTIFICATION:
                     NotificationSystem.Instance.AddNotification("TOP PART LAH!!!", "THE BOTTOM 1 LAH!!!");
                     break;
             }
