@@ -47,8 +47,8 @@ namespace BRABEDOR.Screens
             {
                 // Every ShowTimeMode flag is set before WinGame so the win is scored as a full
                 // clear. The casts throw if the current mode is not ShowTimeMode.
-                case (0):
-                    ((ShowTimeMode)GamePlayManager.Instance.GameMode).CleanFinish = true; ;
+                case (int)CheatSingleGPEnum.WINGAME:
+                    ((ShowTimeMode)GamePlayManager.Instance.GameMode).CleanFinish = true;
                     ((ShowTimeMode)GamePlayManager.Instance.GameMode).CollectedAll = true;
                     ((ShowTimeMode)GamePlayManager.Instance.GameMode).BalloonsCollected =
                         ((ShowTimeMode)GamePlayManager.Instance.GameMode).CollectableCount;
@@ -56,19 +56,19 @@ namespace BRABEDOR.Screens
                     ((ShowTimeMode)GamePlayManager.Instance.GameMode).SecretStar = true;
                     ((ShowTimeMode)GamePlayManager.Instance.GameMode).WinGame();
                     break;
-                case (1):
+                case (int)CheatSingleGPEnum.LOSEGAME:
                     ((ShowTimeMode)GamePlayManager.Instance.GameMode).LoseGame();
                     break;
-                case (2):
+                case (int)CheatSingleGPEnum.NINENINENINENINEHEALTH:
                     ((ShowTimeMode)GamePlayManager.Instance.GameMode).SetLife(9999);
                     break;
-                case (3):
+                case (int)CheatSingleGPEnum.ENABLEPARTICLE:
                     ParticleManager.mAllowSpawning = true;
                     break;
-                case (4):
+                case (int)CheatSingleGPEnum.DISABLEPARTICLE:
                     ParticleManager.mAllowSpawning = false;
                     break;
-                case (5):
+                case (int)CheatSingleGPEnum.UNLOCK_ABILITY:
                     // Ability value 7 is passed as it stands. CharacterList must hold at least one
                     // character.
                     EntitiesManager.CharacterList[0].SetAbility(7);
