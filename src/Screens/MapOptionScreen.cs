@@ -198,7 +198,7 @@ namespace BRABEDOR.Screens
                 else if (input.MenuDown)
                 {
                     mCurrentSelection++;
-                    if ((int)mCurrentSelection > 2)
+                    if ((int)mCurrentSelection > (int)Option.QUIT)
                     {
                         mCurrentSelection = Option.NAME;
                     }
