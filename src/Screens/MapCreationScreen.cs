@@ -250,8 +250,8 @@ namespace BRABEDOR.Screens
                         if (mSelectedOption == Options.THEME)
                         {
                             mSelectedTheme++;
-                            if (mSelectedTheme > 2)
-                                mSelectedTheme = 2;
+                            if (mSelectedTheme > (int)Theme.RESTAURANT)
+                                mSelectedTheme = (int)Theme.RESTAURANT;
                         }
                     }
 
