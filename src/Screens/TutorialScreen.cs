@@ -114,14 +114,14 @@ namespace BRABEDOR.Screens
 
             // tutorial panel
             mTutorialPanel = new List<Texture2D>();
-            List<string> tmp = BRABEDOR.Framework.TutorialManager.Instance.GetTutorialPanels(mLevel);
+            List<string> panelPaths = BRABEDOR.Framework.TutorialManager.Instance.GetTutorialPanels(mLevel);
             // A null panel list stops loading here; an empty list still fails below, when panel 0
             // is read.
-            if (tmp == null)
+            if (panelPaths == null)
             {
                 throw new Exception("Fail at retrieving tutorial from xml.");
             }
-            foreach (string tex in tmp)
+            foreach (string tex in panelPaths)
             {
                 mTutorialPanel.Add(ScreenManager.Content.Load<Texture2D>(tex));
             }
@@ -370,20 +370,20 @@ namespace BRABEDOR.Screens
         {
             // Rebuilds the five slots around mSelectedEntry, leaving null wherever the offset
             // falls outside the panel list.
-            int tmpInt = mSelectedEntry - 2;
-            if (tmpInt >= 0)
+            int index = mSelectedEntry - 2;
+            if (index >= 0)
             {
-                mActivePanel[0] = mTutorialPanel[tmpInt]; 
+                mActivePanel[0] = mTutorialPanel[index]; 
             }
             else
             {
                 mActivePanel[0] = null;
             }
 
-            tmpInt = mSelectedEntry - 1;
-            if (tmpInt >= 0)
+            index = mSelectedEntry - 1;
+            if (index >= 0)
             {
-                mActivePanel[1] = mTutorialPanel[tmpInt];
+                mActivePanel[1] = mTutorialPanel[index];
             }
             else
             {
@@ -394,20 +394,20 @@ namespace BRABEDOR.Screens
             mText = mDescription[mSelectedEntry];
             mTextPos = mTextPlacement - (mFontType.MeasureString(mText) * 0.5f);
 
-            tmpInt = mSelectedEntry + 1;
-            if (tmpInt <= mTutorialPanel.Count - 1)
+            index = mSelectedEntry + 1;
+            if (index <= mTutorialPanel.Count - 1)
             {
-                mActivePanel[3] = mTutorialPanel[tmpInt];
+                mActivePanel[3] = mTutorialPanel[index];
             }
             else
             {
                 mActivePanel[3] = null;
             }
 
-            tmpInt = mSelectedEntry + 2;
-            if (tmpInt <= mTutorialPanel.Count - 1)
+            index = mSelectedEntry + 2;
+            if (index <= mTutorialPanel.Count - 1)
             {
-                mActivePanel[4] = mTutorialPanel[tmpInt];
+                mActivePanel[4] = mTutorialPanel[index];
             }
             else
             {
