@@ -284,29 +284,29 @@ namespace BRABEDOR.Screens
         {
             // Index two before the selection, wrapped into 0..5. Example: selection 1 gives -1,
             // which becomes 5.
-            int temp = mSelectedEntry - 2;
-            if (temp < 0)
-                temp = 6 + temp;
+            int index = mSelectedEntry - 2;
+            if (index < 0)
+                index = 6 + index;
 
-            mActiveUnlock1 = mUnlockTexture[temp];
+            mActiveUnlock1 = mUnlockTexture[index];
 
-            temp = mSelectedEntry - 1;
-            if (temp < 0)
-                temp = 6 + temp;
+            index = mSelectedEntry - 1;
+            if (index < 0)
+                index = 6 + index;
 
-            mActiveUnlock2 = mUnlockTexture[temp];
+            mActiveUnlock2 = mUnlockTexture[index];
 
             mActiveUnlock3 = mUnlockTexture[mSelectedEntry];
 
-            temp = mSelectedEntry + 1;
-            if (temp > 5)
-                temp -= 6;
-            mActiveUnlock4 = mUnlockTexture[temp];
+            index = mSelectedEntry + 1;
+            if (index > 5)
+                index -= 6;
+            mActiveUnlock4 = mUnlockTexture[index];
 
-            temp = mSelectedEntry + 2;
-            if (temp > 5)
-                temp -= 6;
-            mActiveUnlock5 = mUnlockTexture[temp];
+            index = mSelectedEntry + 2;
+            if (index > 5)
+                index -= 6;
+            mActiveUnlock5 = mUnlockTexture[index];
         }
 
         private void FlipRight()
