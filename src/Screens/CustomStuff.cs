@@ -173,8 +173,7 @@ namespace BRABEDOR.Screens
     public enum ScreenState
     {
         /// <summary>
-        /// Members carry implicit values 0 to 3 in declaration order, so reordering them changes
-        /// any stored or compared numeric value.
+        /// The screen is transitioning on.
         /// </summary>
         TransitionOn,
 
@@ -189,7 +188,7 @@ namespace BRABEDOR.Screens
         TransitionOff,
 
         /// <summary>
-        /// Trailing comma is legal here and adds no member.
+        /// The screen is hidden.
         /// </summary>
         Hidden,
     }
