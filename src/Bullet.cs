@@ -308,13 +308,13 @@ namespace BRABEDOR
             {
                 fadeToExplode(timeRemaining, 500.0f);
             }
-            else if (timeRemaining < mSmokeTime) // return
+            else if (timeRemaining < 1000.0f) // return
             {
                 fadeToExplode(500.0f - (timeRemaining - 500.0f), 500.0f);
             }
             else if (timeRemaining < 1500.0f) // flash for 1000 ms
             {
-                fadeToExplode(timeRemaining - mSmokeTime, 500.0f);
+                fadeToExplode(timeRemaining - 1000.0f, 500.0f);
             }
             else if (timeRemaining < 2000.0f) // return
             {
@@ -634,7 +634,7 @@ namespace BRABEDOR
             TricksRocketRodeo.Instance.AttachedToMissile();
 
             Camera.Instance.SetTargetScale(mCamScale);
-            Camera.Instance.SetQuadraticEase(mSmokeTime, Camera.CameraEaseMode.EASE_MODE_SCALE);
+            Camera.Instance.SetQuadraticEase(1000.0f, Camera.CameraEaseMode.EASE_MODE_SCALE);
         }
 
         // Release ragdoll from bullet
@@ -674,7 +674,7 @@ namespace BRABEDOR
                 TricksRocketRodeo.Instance.Reset();
 
                 Camera.Instance.SetTargetScale(1.0f);
-                Camera.Instance.SetQuadraticEase(mSmokeTime, Camera.CameraEaseMode.EASE_MODE_SCALE);
+                Camera.Instance.SetQuadraticEase(1000.0f, Camera.CameraEaseMode.EASE_MODE_SCALE);
                 Camera.Instance.OffTrackedPositionOffset();
             }
         }
@@ -688,8 +688,8 @@ namespace BRABEDOR
                 {
                     mIsCountLife = true;
                     // A player touching a bullet whose life count is stopped leaves it only
-                    // mSmokeTime (1000 ms) to live. That lands in the final warning phase.
-                    mLifeCounter = mLifeTime - mSmokeTime;
+                    // 1000 ms to live. That lands in the final warning phase.
+                    mLifeCounter = mLifeTime - 1000.0f;
                 }
             }
             else if (geometry2.Tag is Bullet)
