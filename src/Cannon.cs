@@ -14,8 +14,8 @@ namespace BRABEDOR
         const string mTextureName = "./texture/props/cannon/cannon";
         const string mTextureLauncherName = "./texture/props/cannon/launcher";
         /// <summary>
-        /// Serves as both the slide distance and the tutorial fade maximum; elapsed time is added
-        /// directly, so one unit of time moves one unit of distance.
+        /// Elapsed time is added to the slide directly, so one unit of time moves one unit of
+        /// distance.
         /// </summary>
         const float mSlideDistance = 255f;
 
@@ -213,9 +213,9 @@ namespace BRABEDOR
                     mCannonTutorialFade += elapsedMilliseconds;
                     // The hint fades in to full, holds there for 3000 units, fades out, then
                     // starts over while the cannon is shown.
-                    if (mCannonTutorialFade > mSlideDistance)
+                    if (mCannonTutorialFade > 255f)
                     {
-                        mCannonTutorialFade = mSlideDistance;
+                        mCannonTutorialFade = 255f;
 
                         mCannonTutorialLagTimer += elapsedMilliseconds;
                         if (mCannonTutorialLagTimer > 3000)
@@ -243,7 +243,7 @@ namespace BRABEDOR
 
             // Tutorial Arrow
             Screens.ScreenManager.Instance.SpriteBatch.Draw(mCannonTutorialTexture, mCannonTutorialShowPosition, null,
-                                                            Utility.WhiteAlpha(mCannonTutorialFade / mSlideDistance), 0f, 
+                                                            Utility.WhiteAlpha(mCannonTutorialFade / 255f), 0f, 
                                                             Vector2.Zero, Vector2.One, 
                                                             SpriteEffects.None, mSprite.Depth - 0.00002f);
         }
