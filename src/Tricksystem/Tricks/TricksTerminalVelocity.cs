@@ -10,9 +10,6 @@ namespace BRABEDOR.Tricksystem.Tricks
     /// </summary>
     public class TricksTerminalVelocity : TricksTracker
     {
-        /// <summary>
-        /// Doubles as the hold time: mDelayTime must reach 1000 in dt units before the trick fires.
-        /// </summary>
         private const float mSpeed = 1000.0f;
         /// <summary>
         /// The squared speed, 1,000,000, is compared with LengthSquared so no square root is
@@ -56,7 +53,7 @@ namespace BRABEDOR.Tricksystem.Tricks
                 // Make sure the player is in the flying state and not luanching the cannon
                 if (playerV.Y > 0.0f)
                 {
-                    if (mDelayTime >= mSpeed)
+                    if (mDelayTime >= 1000.0f)
                     {
                         // Fires once per streak. Losing speed or direction clears the flag and the
                         // timer, so a new streak can fire it again.
